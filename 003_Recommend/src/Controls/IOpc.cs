@@ -1,0 +1,10 @@
+namespace Recommend.Controls {
+    public enum CloseState { OK, None, Cancel }
+
+    /// <summary>
+    /// Implemented by controls that expose a busy flag which can be read and set.
+    /// </summary>
+    public interface IBusying {
+        bool IsBusying { get; set; }
+    }
+}

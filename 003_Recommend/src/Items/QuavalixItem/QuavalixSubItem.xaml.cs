@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+
+namespace Recommend.Items.QuavalixItem
+{
+    public partial class QuavalixSubItem : UserControl
+    {
+        /// <summary>
+        /// Has no code-behind logic; everything it shows comes from its XAML.
+        /// </summary>
+        public QuavalixSubItem()
+        {
+            InitializeComponent();
+        }
+    }
+}
