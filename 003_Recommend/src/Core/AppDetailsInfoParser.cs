@@ -40,7 +40,7 @@ namespace Recommend.Core
                 
                 // On bad input Result is left unset and the error is reported through
                 // context.Exception.
-                Exception e = new ParserException("返回格式有误，无法获得程序详细信息");
+                ParserException e = new ParserException("返回格式有误，无法获得程序详细信息");
                 context.Exception = e;
             }
             

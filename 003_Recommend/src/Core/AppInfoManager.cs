@@ -29,7 +29,7 @@ namespace Recommend.Core
         public void GetShowCase(Action<CallBackArgs<AppItemInfo>> callBack)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/newbeslephonela/app/Getlist.php?act=show";
+            info.DataType = DataType.ShowCase;
             int a = new Random().Next(0, 99);
             info.RequestParams = new string[] { a.ToString() };
             GetDataContext(info, callBack);
@@ -43,7 +43,7 @@ namespace Recommend.Core
         public void GetQuavaLixComment(Action<CallBackArgs<QuavaLixItemInfo>> callBack, QuavaLixItemInfo item)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/plus/pingce_no.php?id={0}";
+            info.DataType = DataType.QuavaLixComment;
             info.RequestParams = new string[] { item.ArticleID };
             info.ContextParam = item;
             GetDataContext(info, callBack);
@@ -63,10 +63,10 @@ namespace Recommend.Core
             RequestInfo info = new RequestInfo();
             // Any casing of "apps" takes the app URL; every other value takes the games category.
             if (type.ToLower() == "apps")
-                info.DataType = "http://catalog.zune.net/v3.2/{0}/apps?{1}orderBy=downloadRank{2}{3}&clientType=WinMobile%207.1&store=Zest&store=";
+                info.DataType = DataType.FreeAppInfo;
             else
             {
-                info.DataType = "http://catalog.zune.net/v3.2/{0}/appCategories/windowsphone.games/apps?{1}orderBy=downloadRank&clientType=WinMobile%207.1{2}{3}";
+                info.DataType = DataType.FreeGameInfo;
                 // Games always query zh-CN, whatever lang was passed.
                 lang = "zh-CN";
             }
@@ -88,7 +88,7 @@ namespace Recommend.Core
         {
             Debug.WriteLine(version);
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/newbeslephonela/app/updateNotice.php?version={0}&phoneid={1}&channelid={2}";
+            info.DataType = DataType.UpDateAndActive;
             info.RequestParams = new string[] { version, phoneID, x };
             GetDataContext(info, callBack);
         }
@@ -101,7 +101,7 @@ namespace Recommend.Core
         public void GetList(Action<CallBackArgs<AppItemInfoList>> callBack, string act, string cid, int start, int end)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/newbeslephonela/app/Getlist.php?act={0}&cid={1}&start={2}&end={3}&rand={4}";
+            info.DataType = DataType.Apps;
             // rand is 0 to 98 and changes the URL between calls, so the phone's HTTP cache is less
             // likely to return an earlier list.
             int a = new Random().Next(0, 99);
@@ -116,7 +116,7 @@ namespace Recommend.Core
         public void GetTop20List(Action<CallBackArgs<AppItemInfoList>> callBack)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/newbeslephonela/app/Getlist.php?act=top20&{0}";
+            info.DataType = DataType.Top20Info;
             int a = new Random().Next(0, 99);
             info.RequestParams = new string[] { a.ToString() };
             GetDataContext(info, callBack);
@@ -136,12 +136,12 @@ namespace Recommend.Core
             // uses the site's own softid lookup.
             if (item.Praise != -1)
             {
-                info.DataType = "http://www.appsite.example/newbeslephonela/app/getsoftinfo.php?{0}";
+                info.DataType = DataType.DetailInfo;
                 info.RequestParams = new string[] { "&softid=" + item.AppID };
             }
             else
             {
-                info.DataType = "http://catalog.zune.net/v3.2/zh-CN/apps/{0}?clientType=WinMobile%207.1&store=Zest";
+                info.DataType = DataType.MDetailInfo;
                 // A null AppID is sent as an empty path segment.
                 info.RequestParams = new string[] { item.AppID ?? "" };
             }
@@ -158,7 +158,7 @@ namespace Recommend.Core
         public void GetQuavaLixItemList(Action<CallBackArgs<ObservableCollection<QuavaLixItemInfo>>> callBack)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/plus/getpingce.php";
+            info.DataType = DataType.QuavaLixItem;
             GetDataContext(info, callBack);
         }
 
@@ -171,7 +171,7 @@ namespace Recommend.Core
         public void SeachAppInfo(Action<CallBackArgs<AppItemInfoList>> callBack, string key)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://catalog.zune.net/v3.2/zh-CN/apps?q={0}&chunkSize=50&clientType=WinMobile%207.1&store=Zest";
+            info.DataType = DataType.Seach;
             // The search text is URL-encoded because it becomes the q value.
             info.RequestParams = new string[] { HttpUtility.UrlEncode(key) };
             GetDataContext(info, callBack);
@@ -186,7 +186,7 @@ namespace Recommend.Core
         public void TopApp(Action<CallBackArgs<bool>> callBack, string softID, string topType)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/newbeslephonela/app/softmanage.php?{0}&action=ratecount{1}";
+            info.DataType = DataType.TopApp;
             // Both parameters carry their leading '&' because the template places them directly
             // after '?' and after ratecount.
             info.RequestParams = new string[] { "&softid=" + softID, "&type=" + topType };
@@ -199,7 +199,7 @@ namespace Recommend.Core
         public void GetQuavaLixSubject(Action<CallBackArgs<ObservableCollection<QuavaLixSubjectItem>>> callBack)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/newbeslephonela/app/GetTopic.php?act=gettopic";
+            info.DataType = DataType.QuavaLixSubject;
             GetDataContext(info, callBack);
         }
 
@@ -209,7 +209,7 @@ namespace Recommend.Core
         public void GetQuavaLixSubjectItem(Action<CallBackArgs<AppItemInfoList>> callBack, string id)
         {
             RequestInfo info = new RequestInfo();
-            info.DataType = "http://www.appsite.example/newbeslephonela/app/GetTopic.php?act=getapp&tid={0}";
+            info.DataType = DataType.QuavaLixSubjectContent;
             info.RequestParams = new string[] { id };
             GetDataContext(info, callBack);
         }

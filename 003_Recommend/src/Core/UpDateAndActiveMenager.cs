@@ -4,7 +4,6 @@ using System.IO.IsolatedStorage;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Recommend.Data;
 using Microsoft.Phone.Tasks;

@@ -83,7 +83,7 @@ namespace Recommend.Items
 
         private static void SelectDealTask(LoadListItemTask task)
         {
-            if (task.TaskType == LoadType.MarketPlace)
+            if (task.TaskType == TaskType.MarketPlace)
             {
                 MarketPlaceDealTask(task);
             }

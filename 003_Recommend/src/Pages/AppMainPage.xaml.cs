@@ -18,7 +18,6 @@ using Recommend.Items;
 using Coding4Fun.Phone.Controls;
 using Recommend.Core.Mangers;
 using Recommend.Core;
-using Coding4Fun.Phone.Controls.Data;
 using Recommend.Data;
 
 namespace Recommend.Pages
@@ -36,6 +35,7 @@ namespace Recommend.Pages
         {
             top20List = Top20Cache<AppItemInfoList>.GetDataFromIso();
             InitializeComponent();
+            ShowIntroWindow.Show(this);
             this.appList.ItemsSource = top20List;
             LayoutUpdated += new EventHandler(AppMainPage_LayoutUpdated);
             // One-shot timer: after 1.5 s it shows the shake hint, creates the ShakeManager, warns

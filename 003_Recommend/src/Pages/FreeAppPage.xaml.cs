@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Recommend.Core;
@@ -11,10 +10,7 @@ using Recommend.Items;
 using Recommend.Converter;
 using Microsoft.Phone.Shell;
 using Recommend.Controls;
-using UmengClassLibrary;
-using Microsoft.Phone.Marketplace;
 using Recommend.Controls.NewPopup;
-using System.Windows.Media.Effects;
 namespace Recommend.Pages
 {
     public partial class FreeAppPage : PhoneApplicationPage
@@ -45,7 +41,7 @@ namespace Recommend.Pages
             _infos.Add(new SortInfo("商务", "/appCategories/windowsphone.business"));
             _infos.Add(new SortInfo("书籍+参考工具", "/appCategories/windowsphone.booksandreference"));
             _infos.Add(new SortInfo("教育", "/appCategories/windowsphone.education"));
-            _infos.Add(new SortInfo("政治", "appCategories/windowsphone.governmentpolitics"));
+            _infos.Add(new SortInfo("政治", "/appCategories/windowsphone.governmentpolitics"));
 
            
             this.Loaded += FreeAppPage_Loaded;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Recommend.Controls;
@@ -95,17 +94,21 @@ namespace Recommend.Pages
             _win.Height = Application.Current.Host.Content.ActualHeight;
             _win.Width = Application.Current.Host.Content.ActualWidth;
             _win.IsModel = true;
+            // AppSortWindow clears its selection right after a pick, so the pick is kept here and
+            // then accepted, which closes the window.
+            SortInfo picked = null;
+            _win.Selected = (m) => { picked = _win.Info; _win.IsAccept = true; };
             _win.Closed += (s,args) =>
             {
                 // Reload only when a category was picked and accepted, not when the window was
                 // dismissed.
-                if (_win.Info != null && _currentTask!=null && _win.IsAccept)
+                if (picked != null && _currentTask!=null && _win.IsAccept)
                 {
                     // Fresh list first, then the new filter, then Clear, so items from the old
                     // category never mix with the new ones.
                     _currentTask.Host.ItemsSource = new AppItemInfoList();
                     
-                    _currentTask.LoadType = "cid=" + _win.Info.ClassID;
+                    _currentTask.LoadType = picked.ClassID;
                     _currentTask.Clear();
 
                     GetList();
