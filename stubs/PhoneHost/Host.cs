@@ -183,7 +183,8 @@ namespace PhoneHost
                 case "select":
                     {
                         var i = arg.LastIndexOf(' ');
-                        WithTarget(i > 0 ? arg.Substring(0, i) : arg, e => Input.Select(e, int.Parse(arg.Substring(i + 1))));
+                        WithTarget(i > 0 ? arg.Substring(0, i) : arg, e => Input.Select(e, int.Parse(arg.Substring(i + 1))),
+                            e => e.GetType().GetProperty("SelectedIndex") != null);
                         break;
                     }
                 case "type":
@@ -280,9 +281,9 @@ namespace PhoneHost
             if (!Phone.AgentCompleted) Print("agent", "did not complete");
         }
 
-        void WithTarget(string target, Action<UIElement> action)
+        void WithTarget(string target, Action<UIElement> action, Func<UIElement, bool> prefer = null)
         {
-            var element = Find(target);
+            var element = Find(target, prefer);
             if (element == null)
             {
                 Print("host", "no element " + target);
@@ -319,11 +320,11 @@ namespace PhoneHost
         /// An element by x:Name, by its visible text, or as "Type" / "Type#N" (the N-th shown
         /// element of that type, from 1).
         /// </summary>
-        public UIElement Find(string target)
+        public UIElement Find(string target, Func<UIElement, bool> prefer = null)
         {
             var all = Roots().SelectMany(Walk).OfType<UIElement>().ToList();
-            var named = all.FirstOrDefault(e => e is FrameworkElement f && f.Name == target);
-            if (named != null) return named;
+            var named = all.Where(e => e is FrameworkElement f && f.Name == target).ToList();
+            if (named.Count > 0) return named.FirstOrDefault(prefer ?? (e => true)) ?? named[0];
             var texted = all.Where(Shown).FirstOrDefault(e => TextOf(e) == target);
             if (texted != null) return texted;
             var hash = target.LastIndexOf('#');
@@ -372,26 +373,38 @@ namespace PhoneHost
         {
             if (root is UIElement u && u.Visibility != Visibility.Visible) return;
             var name = (root as FrameworkElement)?.Name;
-            if (root is ListBoxItem || root is PivotItem || root is PanoramaItem || root is ContentPresenter && root is FrameworkElement f && VisualTreeHelper.GetParent(f) is ItemsPresenter)
+            if (root is ListBoxItem || root is ContentPresenter && VisualTreeHelper.GetParent(VisualTreeHelper.GetParent(root)) is ItemsPresenter)
             {
                 sb.Append(indent).Append("- ").Append(string.Join(" | ", Texts(root))).Append('\n');
-                if (root is PivotItem || root is PanoramaItem) DescribeChildren(root, sb, indent + "  ");
                 return;
             }
+            var selected = root.GetType().GetProperty("SelectedIndex")?.GetValue(root);
             if (!string.IsNullOrEmpty(name))
             {
                 sb.Append(indent).Append(name).Append(": ").Append(root.GetType().Name);
                 var text = TextOf(root);
                 if (text != null) sb.Append(" \"").Append(text).Append('"');
-                if (root is Selector s) sb.Append(" selected ").Append(s.SelectedIndex);
+                if (selected != null) sb.Append(" selected ").Append(selected);
                 if (root is ItemsControl ic) sb.Append(" items ").Append(ic.Items.Count);
                 if (root is ProgressBar p) sb.Append(p.IsIndeterminate ? " busy" : " idle");
-                if (root is PerformanceProgressBar pp) sb.Append(pp.IsIndeterminate ? " busy" : " idle");
                 sb.Append('\n');
                 indent += "  ";
             }
             else if (root is TextBlock tb && !string.IsNullOrEmpty(tb.Text))
                 sb.Append(indent).Append('"').Append(tb.Text).Append("\"\n");
+            if (root is Pivot || root is Panorama)
+            {
+                // Only the selected pane is on screen; the others show their headers.
+                int count = VisualTreeHelper.GetChildrenCount(root);
+                for (int i = 0; i < count; i++)
+                {
+                    var pane = VisualTreeHelper.GetChild(root, i);
+                    var header = pane.GetType().GetProperty("Header")?.GetValue(pane);
+                    sb.Append(indent).Append(i == (int)selected ? "* " : "- ").Append(header is string h ? h : "pane " + i).Append('\n');
+                    if (i == (int)selected) DescribeChildren(pane, sb, indent + "  ");
+                }
+                return;
+            }
             DescribeChildren(root, sb, indent);
         }
 

@@ -1,20 +1,11 @@
-// Plain stand-in, written for this project, for namespaces the app's files name but take nothing from
-// (Clarity page animations); each namespace needs one type to exist.
-namespace Clarity.Phone.Controls.Animations
-{
-    public static class NamespacePlaceholder { }
-}
-
-namespace Clarity.Phone.Extensions
-{
-    public static class NamespacePlaceholder { }
-}
-
+// Plain stand-in for the phone's Silverlight runtime, written for this project: the registration that clears the UI
+// core's static state.
 namespace WindowsPhone
 {
     /// <summary>Clears the UI core's static state on Phone.Reset.</summary>
     internal static class UiReset
     {
+#pragma warning disable CA2255 // registered once, when the assembly loads
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register() => Phone.OnReset(() =>
         {
@@ -28,5 +19,6 @@ namespace WindowsPhone
             System.Windows.Markup.Members.Reset();
             Input.Reset();
         });
+#pragma warning restore CA2255
     }
 }
