@@ -395,10 +395,10 @@ namespace PhoneHost
             if (root is Pivot || root is Panorama)
             {
                 // Only the selected pane is on screen; the others show their headers.
-                int count = VisualTreeHelper.GetChildrenCount(root);
-                for (int i = 0; i < count; i++)
+                var panes = Walk(root).Where(d => d is PivotItem || d is PanoramaItem).ToList();
+                for (int i = 0; i < panes.Count; i++)
                 {
-                    var pane = VisualTreeHelper.GetChild(root, i);
+                    var pane = panes[i];
                     var header = pane.GetType().GetProperty("Header")?.GetValue(pane);
                     sb.Append(indent).Append(i == (int)selected ? "* " : "- ").Append(header is string h ? h : "pane " + i).Append('\n');
                     if (i == (int)selected) DescribeChildren(pane, sb, indent + "  ");
