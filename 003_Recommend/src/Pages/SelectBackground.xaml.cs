@@ -111,23 +111,27 @@ namespace Recommend.Pages
 
 
         /// <summary>
-        /// Every call subscribes a handler that shows the image as a preview, records IsSave and
-        /// switches the bar to confirm mode.
+        /// Subscribes the handler once, which shows the image as a preview, records IsSave and
+        /// switches the bar to confirm mode; it unsubscribes itself when it fires.
         /// </summary>
         private void SetBackgroud(ISelectImage selectImage)
         {
 
-            selectImage.ImageSelected += new EventHandler<ImageSelectEventArgs>((s, e) =>
-            {
-                BitmapImage image = new BitmapImage();
-                image.SetSource(e.Stream);
-                BackgroundImage.Source = image;
-                Show();
-                isSave = e.IsSave;
-                UpDateBar(true);
-            });
+            selectImage.ImageSelected -= OnImageSelected;
+            selectImage.ImageSelected += OnImageSelected;
 
             selectImage.GetImage();
+        }
+
+        void OnImageSelected(object s, ImageSelectEventArgs e)
+        {
+            (s as ISelectImage).ImageSelected -= OnImageSelected;
+            BitmapImage image = new BitmapImage();
+            image.SetSource(e.Stream);
+            BackgroundImage.Source = image;
+            Show();
+            isSave = e.IsSave;
+            UpDateBar(true);
         }
 
 
