@@ -387,6 +387,7 @@ namespace PhoneHost
                 if (selected != null) sb.Append(" selected ").Append(selected);
                 if (root is ItemsControl ic) sb.Append(" items ").Append(ic.Items.Count);
                 if (root is ProgressBar p) sb.Append(p.IsIndeterminate ? " busy" : " idle");
+                if (root == System.Windows.Input.FocusManager.GetFocusedElement()) sb.Append(" (focus)");
                 sb.Append('\n');
                 indent += "  ";
             }

@@ -112,7 +112,11 @@ namespace System.Windows.Controls
 
         protected DependencyObject GetTemplateChild(string childName) => _templateScope?.Find(childName) as DependencyObject;
 
-        public bool Focus() => true;
+        public bool Focus()
+        {
+            System.Windows.Input.FocusManager.Focused = this;
+            return true;
+        }
 
         internal override void DoMouseDown(MouseButtonEventArgs e) => OnMouseLeftButtonDown(e);
         internal override void DoMouseUp(MouseButtonEventArgs e) => OnMouseLeftButtonUp(e);

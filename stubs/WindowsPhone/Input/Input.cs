@@ -36,6 +36,13 @@ namespace System.Windows.Input
         public bool Handled { get; set; }
     }
 
+    /// <summary>The control that last took the focus (Control.Focus).</summary>
+    public static class FocusManager
+    {
+        internal static object Focused;
+        public static object GetFocusedElement() => Focused;
+    }
+
     public class GestureEventArgs : RoutedEventArgs
     {
         public bool Handled { get; set; }
