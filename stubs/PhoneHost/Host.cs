@@ -8,6 +8,7 @@ using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
 using System.Reflection;
 using System.Reflection.Metadata;
 using System.Reflection.PortableExecutable;
@@ -229,6 +230,8 @@ namespace PhoneHost
                     break;
                 case "network":
                     Phone.NetworkAvailable = arg != "off";
+                    if (!Phone.NetworkAvailable && !(WebRequest.DefaultWebProxy is NoNetwork)) _online = WebRequest.DefaultWebProxy;
+                    WebRequest.DefaultWebProxy = Phone.NetworkAvailable ? _online ?? WebRequest.DefaultWebProxy : new NoNetwork();
                     Print("host", "network " + (Phone.NetworkAvailable ? "on" : "off"));
                     break;
                 case "shake": Guard(() => Microsoft.Devices.Sensors.Accelerometer.Shake()); break;
@@ -238,6 +241,16 @@ namespace PhoneHost
                 default: Print("host", "unknown command: " + parts[0]); break;
             }
             if (IsRunning) Settle();
+        }
+
+        IWebProxy _online;
+
+        /// <summary>With the network off, every request of the app fails, as on the phone.</summary>
+        class NoNetwork : IWebProxy
+        {
+            public ICredentials Credentials { get; set; }
+            public Uri GetProxy(Uri destination) { throw new WebException("no network", WebExceptionStatus.ConnectFailure); }
+            public bool IsBypassed(Uri host) { return false; }
         }
 
         /// <summary>The folder the host was started from, for paths the user types.</summary>
