@@ -1,5 +1,14 @@
+using System.Collections;
+using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Threading;
 using System.Windows.Controls;
+using Recommend.Core;
+using Recommend.Core.Mangers;
+using Polenter.Serialization;
+using Recommend.Data;
+using UpdateTile;
 using Xunit;
 
 namespace Recommend.Tests
@@ -21,6 +30,67 @@ namespace Recommend.Tests
             var again = PhoneApp.Start(fresh: false);
             Assert.Equal(6, ((ListBox)again.Host.Find("appList")).Items.Count);
             Assert.Equal(asked, PhoneApp.Server.Requests.Count(r => r.Contains("act=top20")));
+        }
+    
+        [Fact]
+        public void Top20CacheKeepsSixAndSkipsTheWriteWhenTheFirstItemIsUnchanged()
+        {
+            PhoneApp.Start();
+            var list = new AppItemInfoList(Enumerable.Range(1, 8).Select(i => new AppItemInfo { AppID = "" + i, Name = "a" + i }));
+            Top20Cache<AppItemInfoList>.SaveToIso(list, null);
+            Assert.Equal(6, Cached().Count);
+            var changed = new AppItemInfoList(Enumerable.Range(1, 8).Select(i => new AppItemInfo { AppID = "" + i, Name = "b" + i }));
+            Top20Cache<AppItemInfoList>.SaveToIso(changed, list[0]);
+            Assert.Equal("a2", ((dynamic)Cached()[1]).Name);
+        }
+
+        /// <summary>The cached list as the app reads it (its items are of the app's own types).</summary>
+        static IList Cached()
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var file = store.OpenFile("top20", FileMode.Open))
+                return (IList)new SharpSerializer(true).Deserialize(file);
+        }
+
+        [Fact]
+        public void OnlyGetNumStoresTheBaselineThenReportsTheDifference()
+        {
+            PhoneApp.Start();
+            var settings = IsolatedStorageSettings.ApplicationSettings;
+            Assert.Equal("0", GetNum());
+            Assert.Equal(29, settings["num"]);
+            settings["num"] = 26;
+            Assert.Equal("3", GetNum());
+            Assert.Equal(29, settings["num"]);
+        }
+
+        static string GetNum()
+        {
+            string got = null;
+            var update = new OnlyGetNum { UpdateCompeled = x => got = x };
+            update.GetNum();
+            for (int i = 0; i < 500 && got == null; i++) Thread.Sleep(10);
+            return got;
+        }
+
+        [Theory]
+        [InlineData("1", "1", "0", true, false)]
+        [InlineData("0", "0", "1", false, true)]
+        public void UpDateAndActiveParserReadsItsThreeFlags(string score, string update, string active, bool hasUpDate, bool hasActive)
+        {
+            var app = PhoneApp.Start();
+            var context = new DataContext("<data><isscore>" + score + "</isscore><softUpadte><updateStatus>" + update
+                + "</updateStatus><noticTitle>T</noticTitle><noticContent>C</noticContent></softUpadte><softActivity><activityStatus>"
+                + active + "</activityStatus><activityID>7</activityID><activityTitle>A</activityTitle><activityContent>B</activityContent>"
+                + "<activityLink>http://x.example/</activityLink></softActivity></data>");
+            new UpDateAndActiveParser().Parse(context);
+            app.Host.Settle();
+            var info = (UpDateAndActiveInfo)context.Result;
+            Assert.Equal(hasUpDate, info.HasUpDate);
+            Assert.Equal(hasActive, info.HasActive);
+            Assert.Equal(hasActive ? 7 : 0, info.ActiveInfo.ID);
+            Assert.DoesNotContain("评个分", app.Run("wait 49"));
+            Assert.Equal(score == "1", app.Run("wait 1").Contains("评个分"));
         }
     }
 }
