@@ -10,7 +10,7 @@ namespace Recommend.Tests
     public class FreeAppPageTests
     {
         [Fact]
-        public void GamesPivotLoadsItsFirstChunkThenTheNext()
+        public void GamesLoadChunkByChunk()
         {
             var app = PhoneApp.Start();
             app.Run("select PanoramaPage 4", "select moduleList 3");
@@ -25,7 +25,7 @@ namespace Recommend.Tests
         const string Offer = "<offer><price>{0}</price></offer>";
 
         [Fact]
-        public void ParserLeavesOutThreeIdsTakesTheFirstOfferPriceAndTheSecondLinksMarker()
+        public void AppInfoParserRules()
         {
             var feed = "<a:feed xmlns:a='http://www.w3.org/2005/Atom' xmlns='http://schemas.zune.net/catalog/apps/2008/02'>"
                 + "<a:link href='/v3.2/zh-CN/apps?self=1'/><a:link href='/v3.2/zh-CN/apps?afterMarker=m10&amp;chunkSize=10'/>"
@@ -46,13 +46,13 @@ namespace Recommend.Tests
         [InlineData("apps", "zh-CN/appCategories/windowsphone.photo", "", "zh-CN/appCategories/windowsphone.photo/apps?orderBy=downloadRank&cost=free&chunkSize=10&clientType=WinMobile%207.1&store=Zest&store=")]
         [InlineData("games", "en-US", "", "zh-CN/appCategories/windowsphone.games/apps?orderBy=downloadRank&clientType=WinMobile%207.1&cost=free&chunkSize=10")]
         [InlineData("apps", "zh-CN", "afterMarker=m10", "zh-CN/apps?afterMarker=m10&orderBy=downloadRank&cost=free&chunkSize=10&clientType=WinMobile%207.1&store=Zest&store=")]
-        public void FreeListUrlCarriesTypeLanguageAndPagingToken(string type, string lang, string next, string url)
+        public void FreeListUrl(string type, string lang, string next, string url)
         {
-            var server = PhoneApp.Server;
-            int before = server.Requests.Count(r => r == "http://catalog.zune.net/v3.2/" + url);
+            int Sent() => PhoneApp.Server.Requests.Count(r => r == "http://catalog.zune.net/v3.2/" + url);
+            int before = Sent();
             new AppInfoManager().GetFreeAppInfoList(null, type, lang, 10, next);
-            for (int i = 0; i < 500 && server.Requests.Count(r => r == "http://catalog.zune.net/v3.2/" + url) == before; i++) Thread.Sleep(10);
-            Assert.Equal(before + 1, server.Requests.Count(r => r == "http://catalog.zune.net/v3.2/" + url));
+            for (int i = 0; i < 500 && Sent() == before; i++) Thread.Sleep(10);
+            Assert.Equal(before + 1, Sent());
         }
     }
 }

@@ -33,18 +33,17 @@ namespace Recommend.Tests
         }
     
         [Fact]
-        public void Top20CacheKeepsSixAndSkipsTheWriteWhenTheFirstItemIsUnchanged()
+        public void Top20CacheKeepsSixAndSkipsAnUnchangedFirst()
         {
             PhoneApp.Start();
-            var list = new AppItemInfoList(Enumerable.Range(1, 8).Select(i => new AppItemInfo { AppID = "" + i, Name = "a" + i }));
-            Top20Cache<AppItemInfoList>.SaveToIso(list, null);
+            AppItemInfoList List(string name) => new AppItemInfoList(Enumerable.Range(1, 8).Select(i => new AppItemInfo { AppID = "" + i, Name = name + i }));
+            Top20Cache<AppItemInfoList>.SaveToIso(List("a"), null);
             Assert.Equal(6, Cached().Count);
-            var changed = new AppItemInfoList(Enumerable.Range(1, 8).Select(i => new AppItemInfo { AppID = "" + i, Name = "b" + i }));
-            Top20Cache<AppItemInfoList>.SaveToIso(changed, list[0]);
+            Top20Cache<AppItemInfoList>.SaveToIso(List("b"), new AppItemInfo { AppID = "1" });
             Assert.Equal("a2", ((dynamic)Cached()[1]).Name);
         }
 
-        /// <summary>The cached list as the app reads it (its items are of the app's own types).</summary>
+        // Read with the serializer: the items are of the app's own (separately loaded) types.
         static IList Cached()
         {
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
@@ -53,7 +52,7 @@ namespace Recommend.Tests
         }
 
         [Fact]
-        public void OnlyGetNumStoresTheBaselineThenReportsTheDifference()
+        public void OnlyGetNumBaselineThenDifference()
         {
             PhoneApp.Start();
             var settings = IsolatedStorageSettings.ApplicationSettings;
@@ -67,30 +66,27 @@ namespace Recommend.Tests
         static string GetNum()
         {
             string got = null;
-            var update = new OnlyGetNum { UpdateCompeled = x => got = x };
-            update.GetNum();
+            new OnlyGetNum { UpdateCompeled = x => got = x }.GetNum();
             for (int i = 0; i < 500 && got == null; i++) Thread.Sleep(10);
             return got;
         }
 
         [Theory]
-        [InlineData("1", "1", "0", true, false)]
-        [InlineData("0", "0", "1", false, true)]
-        public void UpDateAndActiveParserReadsItsThreeFlags(string score, string update, string active, bool hasUpDate, bool hasActive)
+        [InlineData(1, 1, 0)]
+        [InlineData(0, 0, 1)]
+        public void UpDateAndActiveParserFlags(int score, int update, int active)
         {
             var app = PhoneApp.Start();
-            var context = new DataContext("<data><isscore>" + score + "</isscore><softUpadte><updateStatus>" + update
-                + "</updateStatus><noticTitle>T</noticTitle><noticContent>C</noticContent></softUpadte><softActivity><activityStatus>"
-                + active + "</activityStatus><activityID>7</activityID><activityTitle>A</activityTitle><activityContent>B</activityContent>"
-                + "<activityLink>http://x.example/</activityLink></softActivity></data>");
+            var context = new DataContext($"<data><isscore>{score}</isscore><softUpadte><updateStatus>{update}</updateStatus><noticTitle/><noticContent/>"
+                + $"</softUpadte><softActivity><activityStatus>{active}</activityStatus><activityID>7</activityID><activityTitle/><activityContent/><activityLink/></softActivity></data>");
             new UpDateAndActiveParser().Parse(context);
             app.Host.Settle();
             var info = (UpDateAndActiveInfo)context.Result;
-            Assert.Equal(hasUpDate, info.HasUpDate);
-            Assert.Equal(hasActive, info.HasActive);
-            Assert.Equal(hasActive ? 7 : 0, info.ActiveInfo.ID);
+            Assert.Equal(update == 1, info.HasUpDate);
+            Assert.Equal(active == 1, info.HasActive);
+            Assert.Equal(active * 7, info.ActiveInfo.ID);
             Assert.DoesNotContain("评个分", app.Run("wait 49"));
-            Assert.Equal(score == "1", app.Run("wait 1").Contains("评个分"));
+            Assert.Equal(score == 1, app.Run("wait 1").Contains("评个分"));
         }
     }
 }

@@ -14,7 +14,7 @@ namespace Recommend.Tests
         static int Asked(string part) => PhoneApp.Server.Requests.Count(r => r.Contains(part));
 
         [Fact]
-        public void ListLoadsPageByPageUntilCompleteThenFiltersByGenre()
+        public void PagesUntilCompleteThenFiltersByGenre()
         {
             var app = PhoneApp.Start();
             app.Run("tap 中文应用");
@@ -31,7 +31,7 @@ namespace Recommend.Tests
         }
 
         [Fact]
-        public void ManagerRunsOneLoadPerNameAndStartsTheWaitingOneAfter()
+        public void ManagerRunsOneLoadPerName()
         {
             var app = PhoneApp.Start();
             var first = new LoadListItemTask { TaskName = "like", TaskType = TaskType.QuavaLix, Host = new ListBox() };
@@ -54,7 +54,7 @@ namespace Recommend.Tests
         [InlineData("", 30)]
         [InlineData("50", 30)]
         [InlineData("25", 25)]
-        public void EndIndexIsStartPlusCountCappedAtTheTotal(string next, int end)
+        public void GetEndIndex(string next, int end)
         {
             var task = new LoadListItemTask { Start = 20, Count = 10, NextCode = next };
             var method = typeof(LoadListItemTaskManager).GetMethod("GetEndIndex", BindingFlags.NonPublic | BindingFlags.Static);
@@ -62,7 +62,7 @@ namespace Recommend.Tests
         }
 
         [Fact]
-        public void NavigationMessageReadsTheQuery()
+        public void NavigationMessageQuery()
         {
             var message = new NavigationMessage { TargetUri = new Uri("/Pages/ShowPage.xaml?Type=chnsoft&&id=5&", UriKind.Relative) };
             Assert.Equal(2, message.Params.Count);

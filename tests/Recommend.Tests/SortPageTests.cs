@@ -22,7 +22,7 @@ namespace Recommend.Tests
         }
 
         [Fact]
-        public void ClosingHandlerCanKeepTheWindowOpenAndIsAcceptRecordsTheAnswer()
+        public void FlyWindowClosing()
         {
             var app = PhoneApp.Start();
             var win = new FlyWindow { Style = (Style)Application.Current.Resources["ListWindowStyle"] };
