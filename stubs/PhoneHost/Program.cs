@@ -30,6 +30,8 @@ namespace PhoneHost
                 host.Execute(line);
             }
             host.Close();
+            // The phone ends the app's process, threads the app left running included.
+            Environment.Exit(0);
             return 0;
         }
     }
