@@ -189,7 +189,7 @@ namespace CatalogServer
         static readonly Regex ImagePath = new Regex(@"^/v3\.2/[^/]+/image/[^/]+$");
         static readonly Regex DetailPath = new Regex(@"^/v3\.2/[^/]+/apps/([^/]+)$");
         static readonly Regex AppsPath = new Regex(@"^/v3\.2/[^/]+/apps$");
-        static readonly Regex CategoryPath = new Regex(@"^/v3\.2/[^/]*?/?appCategories/windowsphone\.([A-Za-z]+)/apps$");
+        static readonly Regex CategoryPath = new Regex(@"^/v3\.2/[^/]*/appCategories/windowsphone\.([A-Za-z]+)/apps$");
         static readonly Regex RootPath = new Regex(@"^/v3\.2/[^/]+/?$");
 
         Reply Marketplace(string path, string rawQuery)
