@@ -14,8 +14,7 @@ namespace PhoneHost
                 return 2;
             }
             Console.OutputEncoding = Encoding.UTF8;
-            var start = Environment.CurrentDirectory;
-            var host = new Host(args[0], Console.WriteLine) { StartFolder = start };
+            var host = new Host(args[0], Console.WriteLine);
             host.ReadLine = () =>
             {
                 var answer = Console.ReadLine();
