@@ -167,11 +167,14 @@ namespace WindowsPhone
                 }
                 RunPending();
                 // A reply on its way arrives before the clock moves on: on the phone it takes far less than a tick's seconds.
-                var quiet = System.Diagnostics.Stopwatch.StartNew();
-                for (int i = 0; i < 4000 && Phone.PendingWork > 0 | i > 0 && quiet.ElapsedMilliseconds < 100; i++)
+                if (Phone.PendingWork > 0)
                 {
-                    if (Phone.PendingWork > 0 || RunPending() > 0) quiet.Restart();
-                    Thread.Sleep(5);
+                    var quiet = System.Diagnostics.Stopwatch.StartNew();
+                    for (int i = 0; i < 4000 && quiet.ElapsedMilliseconds < 100; i++)
+                    {
+                        if (Phone.PendingWork > 0 || RunPending() > 0) quiet.Restart();
+                        Thread.Sleep(5);
+                    }
                 }
             }
             RunPending();
