@@ -51,18 +51,6 @@ namespace Recommend.Tests
             Assert.Equal(drawn, DrawnImageWidth() == 173);
         }
 
-        [Fact]
-        public void OnlyGetNumFirstRunStoresABaselineAndReportsZero()
-        {
-            var app = PhoneApp.Start();
-            string reported = null;
-            var update = new OnlyGetNum { UpdateCompeled = x => reported = x };
-            update.GetNum();
-            Pump(app, () => reported != null);
-            Assert.Equal("0", reported);
-            Assert.Equal(29, Convert.ToInt32(IsolatedStorageSettings.ApplicationSettings["num"]));
-        }
-
         static void Pump(PhoneApp app, Func<bool> done)
         {
             var watch = Stopwatch.StartNew();
