@@ -28,10 +28,10 @@ namespace Recommend.Tests
         public void CollectManagerAddsOnceAndRemovesOnlyWhatItHolds()
         {
             PhoneApp.Start();
-            var item = new AppItemInfo();
+            var item = new AppItemInfo { AppID = "1001" };
             Assert.True(CollectManager.Current.AddItem(item));
-            Assert.False(CollectManager.Current.AddItem(item));
-            Assert.False(CollectManager.Current.Remove(new AppItemInfo()));
+            Assert.False(CollectManager.Current.AddItem(new AppItemInfo { AppID = "1001" }));
+            Assert.False(CollectManager.Current.Remove(new AppItemInfo { AppID = "1002" }));
             Assert.True(CollectManager.Current.Remove(item));
             Assert.False(CollectManager.Current.Remove(item));
         }

@@ -18,6 +18,13 @@ namespace Recommend.Tests
             Assert.Equal(10, games.Items.Count);
             app.Run("scroll LoadListItem#2");
             Assert.Equal(13, games.Items.Count);
+
+            // Leaving the page closes its category window: nothing picked on the next page reaches this list.
+            app.Run("select freePivot 0", "appbar 分类");
+            var apps = (ListBox)app.Host.Find("BatchLoadListBox#1");
+            Assert.DoesNotContain("sortList", app.Run("appbar 搜索", "show"));
+            app.Run("back");
+            Assert.Equal(10, apps.Items.Count);
         }
 
         const string Entry = "<a:entry><a:title>{0}</a:title><a:id>urn:uuid:{1}</a:id><version>1.0</version><averageUserRating>8</averageUserRating>"

@@ -18,6 +18,10 @@ namespace Recommend.Tests
             app.Run("scroll seachList", "wait 4.5");
             Assert.Equal(9, list.Items.Count);
             Assert.Contains("已经到底部！", app.Run("show"));
+            app.Run("type seachText e", "key seachText Enter");
+            Assert.Equal(6, list.Items.Count);
+            app.Run("scroll seachList");
+            Assert.Equal(12, list.Items.Count);
         }
 
         [Fact]

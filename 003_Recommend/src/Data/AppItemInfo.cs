@@ -93,5 +93,19 @@ namespace Recommend.Data
         public AppItemInfo()
         {
         }
+
+        /// <summary>
+        /// 同一AppID即同一应用，收藏中不重复
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            AppItemInfo other = obj as AppItemInfo;
+            return other != null && AppID == other.AppID;
+        }
+
+        public override int GetHashCode()
+        {
+            return AppID == null ? 0 : AppID.GetHashCode();
+        }
     }
 }

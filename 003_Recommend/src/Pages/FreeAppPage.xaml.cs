@@ -45,10 +45,15 @@ namespace Recommend.Pages
 
            
             this.Loaded += FreeAppPage_Loaded;
-            // _win is created in Loaded, so this relies on Unloaded coming after Loaded.
+            // _win is created in Loaded, so this relies on Unloaded coming after Loaded. The window
+            // is shown in PopCore's popup, which is removed too, so it does not stay over the next page.
             Unloaded += (s, e) =>
             {
                 _win.IsAccept = false;
+                if (popup != null)
+                {
+                    popup.RemoveAllPopup();
+                }
             };
         }
 

@@ -89,6 +89,9 @@ namespace System.Windows.Controls
             if (_watched != null) _watched.CollectionChanged += SourceCollectionChanged;
             Reload();
             if (_selectedIndex != -1) Select(-1);
+            // As the phone's next layout pass does, a replaced source shows from its top.
+            for (UIElement e = _presenter; e != null && e != this; e = e._parent)
+                if (e is ScrollViewer viewer) { WindowsPhone.UiThread.Post(() => viewer.ScrollToVerticalOffset(0)); break; }
         }
 
         void Reload()
