@@ -120,7 +120,7 @@ namespace Recommend
             {
                 Debug.WriteLine(store.FileExists(InitBackgroudPath));
                 // The file is created on the first save, then opened for writing below in either
-                // case.
+                // case, emptied first so no bytes of a larger earlier image remain.
                 if (!store.FileExists(InitBackgroudPath))
                 {
                     WriteableBitmap wb = new WriteableBitmap(bitmap);
@@ -131,7 +131,7 @@ namespace Recommend
                 }
                 WriteableBitmap wb2 = new WriteableBitmap(bitmap);
 
-                using (IsolatedStorageFileStream isolatedStream = store.OpenFile(InitBackgroudPath, FileMode.Open, FileAccess.Write))
+                using (IsolatedStorageFileStream isolatedStream = store.OpenFile(InitBackgroudPath, FileMode.Create, FileAccess.Write))
                 {
                     wb2.SaveJpeg(isolatedStream, wb2.PixelWidth, wb2.PixelHeight, 0, 100);
                 }
@@ -153,7 +153,7 @@ namespace Recommend
                 }
                 WriteableBitmap wb2 = new WriteableBitmap(bitmap);
 
-                using (IsolatedStorageFileStream isolatedStream = store.OpenFile(InitBackgroudPath, FileMode.Open, FileAccess.Write))
+                using (IsolatedStorageFileStream isolatedStream = store.OpenFile(InitBackgroudPath, FileMode.Create, FileAccess.Write))
                 {
                     wb2.SaveJpeg(isolatedStream, wb2.PixelWidth, wb2.PixelHeight, 0, 100);
                 }

@@ -14,7 +14,9 @@ namespace Recommend.Tests
         public void ConfirmedPictureIsSavedAndIsTheBackgroundOfTheNextStart()
         {
             var app = PhoneApp.Start();
-            var output = app.Run("wait 3", "appbar 更换背景", "select imageList 1", "select imageList 2", "appbar 确定");
+            // A cancelled chooser on a page that was left does not take the next pick.
+            var output = app.Run("wait 3", "appbar 更换背景", "appbar 媒体库", "photo", "back", "appbar 更换背景", "appbar 媒体库",
+                "photo Resources/Images/BackgroundImage/4.jpg", "select imageList 1", "select imageList 2", "appbar 确定");
             Assert.Contains("[nav] back to /Pages/AppMainPage.xaml", output);
             Assert.DoesNotContain("[crash]", output);
             app.Run("quit");

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows.Controls;
@@ -42,7 +43,14 @@ namespace Recommend.Tests
                     .Select(id => string.Format(Entry, "Out", id, string.Format(Offer, "0"))))
                 + "</a:feed>";
             var context = new DataContext(feed);
-            new AppInfoParser(false).Parse(context);
+            // The feed's decimals read the same on a phone whose decimal separator is a comma.
+            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.NumberFormat.NumberDecimalSeparator = ",";
+            culture.NumberFormat.NumberGroupSeparator = ".";
+            var old = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = culture;
+            try { new AppInfoParser(false).Parse(context); }
+            finally { CultureInfo.CurrentCulture = old; }
             var list = (AppItemInfoList)context.Result;
             Assert.Equal(new[] { "One", "Two" }, list.Select(a => a.Name));
             Assert.Equal(new[] { 0.99, 1.99 }, list.Select(a => a.Free));

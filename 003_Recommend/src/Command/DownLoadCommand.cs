@@ -12,14 +12,14 @@ namespace Recommend.Command
         {
 
 
-            return (parameter != null && parameter is string);
+            return (parameter != null && parameter is List<string>);
         }
 
         public event EventHandler CanExecuteChanged;
 
         public void Execute(object parameter)
         {
-            // Any exception here is only written to debug output, and the user sees nothing.
+            // Any exception here is written to debug output and shown to the user in the inform bar.
             try
             {
 
@@ -38,6 +38,7 @@ namespace Recommend.Command
             catch (Exception e)
             {
                 Debug.WriteLine(e.Message);
+                InformBar.ShowText(e.Message, TimeSpan.FromSeconds(2), EffectType.Base);
             }
         }
     }

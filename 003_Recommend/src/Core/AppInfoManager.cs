@@ -234,7 +234,16 @@ namespace Recommend.Core
                             // the parser by, so changing a URL's text affects which parser is
                             // chosen.
                             ParserBase parser = ParserFactory.Create(info.DataType);
-                            parser.Parse(context);
+                            try
+                            {
+                                parser.Parse(context);
+                            }
+                            catch (Exception ex)
+                            {
+                                // A parser that throws reports through the callback like any
+                                // other parse error.
+                                context.Exception = new ParserException(ex.Message);
+                            }
                             // With no callback the response is still parsed and the result
                             // dropped.
                             if (null != callBack)

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using Recommend.Data;
+using System.Globalization;
 
 namespace Recommend.Core
 {
@@ -42,8 +43,8 @@ namespace Recommend.Core
                          Name = item.Element(nsAtom + "title").Value,
                          AppID = item.Element(nsAtom + "id").Value.Substring(9),
                          Version = item.Element(nsZuneRoot + "version").Value,
-                         Score = Convert.ToDouble(item.Element(nsZuneRoot + "averageUserRating").Value) / 10,
-                         Free = ((item.Element(nsZuneRoot + "offers")).Elements().Count()) >= 2 ? (Convert.ToDouble((((item.Element(nsZuneRoot + "offers"))).Elements().ElementAt<XElement>(0)).Element(nsZuneRoot + "price").Value)) : (Convert.ToDouble((((item.Element(nsZuneRoot + "offers"))).Element(nsZuneRoot + "offer")).Element(nsZuneRoot + "price").Value)),
+                         Score = Convert.ToDouble(item.Element(nsZuneRoot + "averageUserRating").Value, CultureInfo.InvariantCulture) / 10,
+                         Free = ((item.Element(nsZuneRoot + "offers")).Elements().Count()) >= 2 ? (Convert.ToDouble((((item.Element(nsZuneRoot + "offers"))).Elements().ElementAt<XElement>(0)).Element(nsZuneRoot + "price").Value, CultureInfo.InvariantCulture)) : (Convert.ToDouble((((item.Element(nsZuneRoot + "offers"))).Element(nsZuneRoot + "offer")).Element(nsZuneRoot + "price").Value, CultureInfo.InvariantCulture)),
                          Praise = -1,
                          Uri = ImageUrHelper.GetImageUri((item.Element(nsZuneRoot + "image")).Element(nsZuneRoot + "id").Value.Substring(9)),
                          TitleColor = "white",

@@ -28,7 +28,7 @@ namespace Recommend.Core {
         ImageLoadHelper.Start();                                            
     }
     public static void Add(ImageLoadTask task) {
-        _Tasks.Enqueue(task);
+        lock (_Tasks) _Tasks.Enqueue(task);
         // Above the limit, no signal is needed, because each completion handler signals instead.
         if (_loadingCount < LoadCount) {
             ARE.Set();
@@ -50,12 +50,15 @@ namespace Recommend.Core {
         while (true) {
            
             if (_Tasks.Count > 0 && _loadingCount < LoadCount) {
-                ImageLoadTask task = _Tasks.Dequeue();
-                task.ImageSource.ImageOpened += ImageSource_ImageOpened;
-                task.ImageSource.ImageFailed += ImageSource_ImageFailed;
-                // Setting UriSource starts the download. Its completion handler decrements
-                // _loadingCount.
-                task.ImageSource.UriSource = task.Uri;
+                ImageLoadTask task;
+                lock (_Tasks) task = _Tasks.Dequeue();
+                // The image belongs to the UI thread, so it is set up there. Setting UriSource
+                // starts the download. Its completion handler decrements _loadingCount.
+                System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() => {
+                    task.ImageSource.ImageOpened += ImageSource_ImageOpened;
+                    task.ImageSource.ImageFailed += ImageSource_ImageFailed;
+                    task.ImageSource.UriSource = task.Uri;
+                });
                 System.Threading.Interlocked.Add(ref _loadingCount, 1);
             } else {
                 // AutoResetEvent remembers one Set made while no thread is waiting.

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using Recommend.Data;
+using System.Globalization;
 namespace Recommend.Core{
     /// <summary>
     /// Turns the catalogue XML in context.Context into an AppItemInfoList on context.Result.
@@ -28,8 +29,8 @@ namespace Recommend.Core{
                     select new AppItemInfo {
                         Name=item.Element("softname").Value,
                         Version=item.Element("version").Value,
-                        Free=Convert.ToDouble(item.Element("price").Value),
-                        Score=Convert.ToDouble(item.Element("softscore").Value)/10,
+                        Free=Convert.ToDouble(item.Element("price").Value, CultureInfo.InvariantCulture),
+                        Score=Convert.ToDouble(item.Element("softscore").Value, CultureInfo.InvariantCulture)/10,
                         Praise=Convert.ToInt32(item.Element("softratecount").Value),
                         Uri=item.Element("imgurl").Value,
                         AppID=item.Element("softid").Value,
@@ -48,8 +49,8 @@ namespace Recommend.Core{
                     select new AppItemInfo {
                         Name = item.Element("softname").Value,
                         Version = item.Element("version").Value,
-                        Free = item.Element("oldprice")!=null? item.Element("oldprice").Value !=""? -Convert.ToDouble(item.Element("oldprice").Value):Convert.ToDouble(item.Element("price").Value) : Convert.ToDouble(item.Element("price").Value),
-                        Score = Convert.ToDouble(item.Element("softscore").Value) / 10,
+                        Free = item.Element("oldprice")!=null? item.Element("oldprice").Value !=""? -Convert.ToDouble(item.Element("oldprice").Value, CultureInfo.InvariantCulture):Convert.ToDouble(item.Element("price").Value, CultureInfo.InvariantCulture) : Convert.ToDouble(item.Element("price").Value, CultureInfo.InvariantCulture),
+                        Score = Convert.ToDouble(item.Element("softscore").Value, CultureInfo.InvariantCulture) / 10,
                         Praise = Convert.ToInt32(item.Element("softratecount").Value),
                         Uri = item.Element("imgurl") !=null?item.Element("imgurl").Value:"/Resources/Images/ApplicationIcon.png",
                         AppID = item.Element("softid").Value,

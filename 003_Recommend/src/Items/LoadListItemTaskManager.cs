@@ -109,6 +109,8 @@ namespace Recommend.Items
             }
 
             AppInfoManager manager = new AppInfoManager();
+            // Set before the request so FreeLoadTask ignores this task while it is in flight.
+            task.IsLoading = true;
             //预获取数据
             if (task.DownLoadCount == 0)
             {
@@ -136,6 +138,7 @@ namespace Recommend.Items
 
 
                                IfRemove(task);
+                               task.IsLoading = false;
                            }, task.LoadType, ("zh-CN" + task.Param), task.FirstCount, "");
             }
             else
@@ -169,6 +172,7 @@ namespace Recommend.Items
 
 
                         IfRemove(task);
+                        task.IsLoading = false;
 
                     }, task.LoadType, ("zh-CN" + task.Param), task.Count, task.NextCode);
             }

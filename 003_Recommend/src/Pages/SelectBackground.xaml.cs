@@ -9,6 +9,7 @@ using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using System.Windows.Resources;
 using System.Windows.Media.Imaging;
+using System.Windows.Navigation;
 
 namespace Recommend.Pages
 {
@@ -123,6 +124,19 @@ namespace Recommend.Pages
             selectImage.GetImage();
         }
 
+        /// <summary>
+        /// Leaving by back ends the page, so a chooser that was cancelled leaves no handler behind
+        /// on the manager for a later pick.
+        /// </summary>
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            if (e.NavigationMode == NavigationMode.Back)
+            {
+                App.BackgroudManger.ImageSelected -= OnImageSelected;
+            }
+            base.OnNavigatedFrom(e);
+        }
+
         void OnImageSelected(object s, ImageSelectEventArgs e)
         {
             (s as ISelectImage).ImageSelected -= OnImageSelected;
@@ -192,6 +206,7 @@ namespace Recommend.Pages
             {
                 ImageSelected(this, new ImageSelectEventArgs() { Stream = info.Stream, IsSave = true});
             }
+            info.Stream.Dispose();
         }
 
 

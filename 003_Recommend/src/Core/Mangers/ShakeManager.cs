@@ -9,8 +9,8 @@ namespace Recommend.Core.Mangers
         double X;
         double Z;
         /// <summary>
-        /// Static, so creating another ShakeManager replaces the sensor, and Stop on any instance
-        /// stops the latest one.
+        /// Static, so creating another ShakeManager stops and replaces the sensor, and Stop on any
+        /// instance stops the latest one.
         /// </summary>
         static Accelerometer accelemerter;
         int Xtimes;
@@ -18,6 +18,10 @@ namespace Recommend.Core.Mangers
 
         public ShakeManager()
         {
+            if (accelemerter != null)
+            {
+                accelemerter.Stop();
+            }
             accelemerter = new Accelerometer();
             accelemerter.TimeBetweenUpdates = TimeSpan.FromSeconds(0.5);
             DetectShake();

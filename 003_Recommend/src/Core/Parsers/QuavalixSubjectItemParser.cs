@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Xml.Linq;
 using Recommend.Data;
+using System.Globalization;
 
 namespace Recommend.Core.Parsers
 {
@@ -27,8 +28,8 @@ namespace Recommend.Core.Parsers
                     {
                         Name = item.Element("appname").Value,
                         Version = item.Element("version").Value,
-                        Free = Convert.ToDouble(item.Element("price").Value),
-                        Score = Convert.ToDouble(item.Element("softscore").Value) / 10,
+                        Free = Convert.ToDouble(item.Element("price").Value, CultureInfo.InvariantCulture),
+                        Score = Convert.ToDouble(item.Element("softscore").Value, CultureInfo.InvariantCulture) / 10,
                         Praise = Convert.ToInt32(item.Element("softratecount").Value),
                         Uri = item.Element("imgurl").Value,
                         AppID = item.Element("appguid").Value,

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 using Recommend.Data;
+using System.Globalization;
 
 namespace Recommend.Core.Parsers
 {
@@ -12,7 +13,7 @@ namespace Recommend.Core.Parsers
     {
         /// <summary>
         /// Only the first softdata entry becomes the result. Any error, including an empty list or
-        /// a bad number, is swallowed and leaves context.Result unchanged.
+        /// a bad number, leaves context.Result unchanged and is reported through context.Exception.
         /// </summary>
         public override void Parse(DataContext context)
         {
@@ -25,8 +26,8 @@ namespace Recommend.Core.Parsers
                             {
                                 Name = item.Element("softname").Value,
                                 Version = item.Element("version").Value,
-                                Free = Convert.ToDouble(item.Element("price").Value),
-                                Score = Convert.ToDouble(item.Element("softscore").Value)/10,
+                                Free = Convert.ToDouble(item.Element("price").Value, CultureInfo.InvariantCulture),
+                                Score = Convert.ToDouble(item.Element("softscore").Value, CultureInfo.InvariantCulture)/10,
                                 Praise = Convert.ToInt32(item.Element("softratecount").Value),
                                 Uri = item.Element("imgurl").Value,
                                 AppID = item.Element("softid").Value,
@@ -34,9 +35,9 @@ namespace Recommend.Core.Parsers
                             }; ;
                 context.Result = items.First();
             }
-            catch
+            catch (Exception ex)
             {
-
+                context.Exception = new ParserException(ex.Message);
             }
         }
     }

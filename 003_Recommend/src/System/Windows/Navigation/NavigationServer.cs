@@ -59,7 +59,8 @@ namespace System.Windows.Navigation
                             var result = split.Split('=');
                             // Add throws on a key already present, whether it repeats in the query
                             // or was put into Params beforehand; set TargetUri once per message.
-                            _params.Add(result[0], result[1]);
+                            // A bare key such as "flag" gets an empty value.
+                            _params.Add(result[0], result.Length > 1 ? result[1] : "");
                         }
                     }
                 } 
