@@ -33,6 +33,14 @@ namespace Recommend.Tests
         }
     
         [Fact]
+        public void TitleColorIsTheSixteenBitColour()
+        {
+            PhoneApp.Start();
+            var convert = (System.Windows.Data.IValueConverter)System.Windows.Application.Current.Resources["TitleColorConverter"];
+            Assert.Equal(System.Windows.Media.Colors.Red, convert.Convert("63488", null, null, null));
+        }
+
+        [Fact]
         public void Top20CacheKeepsSixAndSkipsAnUnchangedFirst()
         {
             PhoneApp.Start();

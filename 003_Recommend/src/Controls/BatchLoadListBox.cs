@@ -22,6 +22,8 @@ namespace Recommend.Controls
         private ScrollViewer _view;
 
         private FrameworkElement _bar;
+
+        private VisualStateGroup _scrollStates;
         /// <summary>
         /// This is bound to the template ScrollViewer's VerticalOffset in OnApplyTemplate, and its
         /// change callback is how scrolling is observed.
@@ -87,6 +89,12 @@ namespace Recommend.Controls
             if (border != null)
             {
                 var stateGroup = VisualHelpercs.GetVisualStateGroup(border, "ScrollStates");
+                // Loaded comes again each time the list re-enters the tree, so a group is hooked once.
+                if (stateGroup == _scrollStates)
+                {
+                    return;
+                }
+                _scrollStates = stateGroup;
                 // IsScrolling is true only in the "Scrolling" state, and any other state clears
                 // it. ScrollStateChanged fires on every state change.
                 stateGroup.CurrentStateChanging += (s, args) =>

@@ -32,6 +32,10 @@ namespace Recommend.Controls
         /// </summary>
          static Dictionary<FrameworkElement, bool> _Uifg = new Dictionary<FrameworkElement, bool>();
         /// <summary>
+        /// 存放收起动画
+        /// </summary>
+         static Dictionary<FrameworkElement, Storyboard> _Uisb = new Dictionary<FrameworkElement, Storyboard>();
+        /// <summary>
         /// 确认运行标志位
         /// </summary>
         public static readonly DependencyProperty IsExpandedProperty =
@@ -63,6 +67,12 @@ namespace Recommend.Controls
                 // property itself is not updated.
                 if (!double.IsNaN(textBlock.Height))
                 {
+                    // The collapse animation holds its end height over the local value, so it is
+                    // stopped before NaN can take effect.
+                    if (_Uisb.ContainsKey(textBlock))
+                    {
+                        _Uisb[textBlock].Stop();
+                    }
                     textBlock.SetValue(IsExpandedProperty, isExpanded);
                     // NaN lets layout measure the full text. The resulting SizeChanged event then
                     // animates from the stored height.
@@ -76,7 +86,7 @@ namespace Recommend.Controls
                 textBlock.SetValue(IsExpandedProperty, isExpanded);
                 textBlock.TextTrimming = TextTrimming.WordEllipsis;
                 // A null From animates from whatever height is current.
-                BeginExpanded(textBlock, null, _Uis[textBlock]).Begin();
+                (_Uisb[textBlock] = BeginExpanded(textBlock, null, _Uis[textBlock])).Begin();
 
             }
         }
@@ -108,12 +118,13 @@ namespace Recommend.Controls
                     }                   
                 }
             };
-            // Unloading drops the element from both static dictionaries and detaches the handlers.
+            // Unloading drops the element from the static dictionaries and detaches the handlers.
             // The next Set call registers it again.
             textBlock.Unloaded += routeHand = (s, e) =>
             {
                 _Uis.Remove(s as FrameworkElement);
                 _Uifg.Remove(s as FrameworkElement);
+                _Uisb.Remove(s as FrameworkElement);
                 (s as FrameworkElement).Unloaded -= routeHand;
                 (s as FrameworkElement).SizeChanged -= sizeHand;
             };

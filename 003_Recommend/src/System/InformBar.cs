@@ -234,6 +234,10 @@ namespace System
                 DispatcherTimer timer = new DispatcherTimer();
                 timer.Interval = span;
                 timer.Tick += (s, e) => { _informbar.Close(); timer.Stop(); };
+                // A bar closed early (IsCover) stops its timer, so it cannot close the next bar.
+                EventHandler stop = null;
+                stop = delegate(object s, EventArgs e) { timer.Stop(); _informbar.Closed -= stop; };
+                _informbar.Closed += stop;
                 timer.Start();
             }
             else {

@@ -230,7 +230,7 @@ namespace Recommend.Controls.NewPopup
         private Microsoft.Phone.Controls.PhoneApplicationPage _PhonePage;
         public static System.Collections.Generic.Stack<System.Windows.Controls.Primitives.Popup> PopupStack;
         public System.Windows.Controls.Grid HostGrid;
-        private System.Windows.Controls.Primitives.Popup HostPopup { get; set; }
+        private static System.Windows.Controls.Primitives.Popup HostPopup { get; set; }
 
         public PopCore(Microsoft.Phone.Controls.PhoneApplicationPage phonePage)
         {
@@ -302,9 +302,9 @@ namespace Recommend.Controls.NewPopup
                 Child = HostGrid,
                 IsOpen = true
             };
-            // PopupStack is static and is replaced every time a PopCore is built with a page.
-            // ShowPopup and RemoveCurrentPop need that to have happened first, or the stack is
-            // null.
+            // PopupStack and HostPopup are static and are replaced every time a PopCore is built
+            // with a page. ShowPopup and RemoveCurrentPop need that to have happened first, or the
+            // stack is null.
             PopupStack = new Stack<Popup>();
         }
 
@@ -353,11 +353,16 @@ namespace Recommend.Controls.NewPopup
         {
             if (PopupStack.Count != 0)
             {
-                // Peek leaves the popup on the stack, so the next back press or host tap pops it.
-                Popup popup = PopupStack.Peek();
+                Popup popup = PopupStack.Pop();
                 if (popup != null)
                 {
                     popup.IsOpen = false;
+                }
+                // With the last popup gone the host closes too; the page's back handler then finds
+                // the stack empty, detaches itself and lets the back press through.
+                if (PopupStack.Count == 0)
+                {
+                    HostPopup.IsOpen = false;
                 }
             }
         }
@@ -443,6 +448,7 @@ namespace Recommend.Controls
                 if (!Command.CanExecute(CommandParameter))
                 {
                     IsEnabled = false;
+                    return;
                 }
                 Command.Execute(CommandParameter);
             }
@@ -621,14 +627,14 @@ namespace Recommend.Core
     public class ColorHelper
     {
         /// <summary>
-        /// Bits 0-2 go to red, 5-8 to green and 11-13 to blue, used unscaled, so the channels range
-        /// over 0-7, 0-15 and 0-7. For 0x1234 this gives (255, 4, 1, 2).
+        /// Bits 11-15 go to red, 5-10 to green and 0-4 to blue, each scaled to 0-255. For 0xF800
+        /// this gives (255, 255, 0, 0).
         /// </summary>
         public static System.Windows.Media.Color Color16To32(ushort color)
         {
-            byte red = (byte)(color & 7);
-            byte green = (byte)(color >> 5 & 15);
-            byte blue = (byte)(color >> 11 & 7);
+            byte red = (byte)((color >> 11 & 31) * 255 / 31);
+            byte green = (byte)((color >> 5 & 63) * 255 / 63);
+            byte blue = (byte)((color & 31) * 255 / 31);
             return Color.FromArgb(255, red, green, blue);
         }
 
