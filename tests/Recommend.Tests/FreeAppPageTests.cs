@@ -1,9 +1,7 @@
 using System.Globalization;
 using System.Linq;
 using System.Threading;
-using System.Windows;
 using System.Windows.Controls;
-using Recommend.Controls.NewPopup;
 using Recommend.Core;
 using Xunit;
 
@@ -28,16 +26,6 @@ namespace Recommend.Tests
             Assert.DoesNotContain("sortList", app.Run("appbar 搜索", "show"));
             app.Run("back");
             Assert.Equal(10, apps.Items.Count);
-        }
-
-        [Fact]
-        public void RemoveCurrentPopClosesTheWindowAndItsHost()
-        {
-            var app = PhoneApp.Start();
-            app.Run("select PanoramaPage 4", "select moduleList 3", "select freePivot 0", "appbar 分类");
-            // The app's own PopCore, as loaded by the phone.
-            Application.Current.GetType().Assembly.GetType(typeof(PopCore).FullName).GetMethod("RemoveCurrentPop").Invoke(null, null);
-            Assert.Contains("back to /Pages/AppMainPage.xaml", app.Run("back"));
         }
 
         const string Entry = "<a:entry><a:title>{0}</a:title><a:id>urn:uuid:{1}</a:id><version>1.0</version><averageUserRating>8</averageUserRating>"

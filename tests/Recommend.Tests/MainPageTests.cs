@@ -37,7 +37,7 @@ namespace Recommend.Tests
         {
             PhoneApp.Start();
             var convert = (System.Windows.Data.IValueConverter)System.Windows.Application.Current.Resources["TitleColorConverter"];
-            Assert.Equal(System.Windows.Media.Colors.Red, convert.Convert("63488", null, null, null));
+            Assert.Equal(System.Windows.Media.Colors.Red, ((System.Windows.Media.SolidColorBrush)convert.Convert("63488", null, null, null)).Color);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace Recommend.Converter
             if (value != null && value.ToString() != "" && value.ToString() != "0")
             {
                 ushort color = ushort.Parse(value.ToString());
-                return ColorHelper.Color16To32(color);
+                return new SolidColorBrush(ColorHelper.Color16To32(color));
             }
             else
             {
