@@ -16,9 +16,9 @@ namespace BackgroundUpdate
             if (DeviceNetworkInformation.IsNetworkAvailable)
             {
                 UpdateTile.AppUpdateInfoProxy appUpdateInfo = new UpdateTile.AppUpdateInfoProxy ();
-                appUpdateInfo.BeginGetUpdate (true);
                 // Completion is reported only when the update check calls back.
                 appUpdateInfo.Completed = () => NotifyComplete ();
+                appUpdateInfo.BeginGetUpdate (true);
             }
             else
                 NotifyComplete();

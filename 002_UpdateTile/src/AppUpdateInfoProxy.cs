@@ -58,6 +58,10 @@ namespace UpdateTile
 
         public void ResponseCallback(IAsyncResult asyncResult)
         {
+            // Any failure (no answer, an error status, a malformed answer, no stored count) skips
+            // the tile and just raises Completed.
+            try
+            {
             RequestState requestState = (RequestState)asyncResult.AsyncState;
             HttpWebRequest myRequest = requestState.AsyncRequest;
             requestState.AsyncResponse = (HttpWebResponse)myRequest.EndGetResponse(asyncResult);
@@ -69,7 +73,7 @@ namespace UpdateTile
                   int LastestNum= int.Parse(xmlRoot.Element("appUpdateCount").Value);
                
                   // Requires "num" to have been stored already, since the settings indexer throws
-                  // for a missing key and nothing here catches it.
+                  // for a missing key.
                   int num = int.Parse(numSettings["num"].ToString());
                  
                      int updateNum = LastestNum - num;//计算目前新增app数
@@ -94,7 +98,11 @@ namespace UpdateTile
                     }
 
                 }
-           
+            }
+            catch
+            {
+                Completed();
+            }
         }
         /// <summary>
         /// 生成图片

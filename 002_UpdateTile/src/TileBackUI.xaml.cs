@@ -41,8 +41,8 @@ namespace UpdateTile
         void UpDateUI()
         {
             UpDate();
-            // Due time 0, but the callback disposes the timer on its first tick, so Completed is
-            // raised once per Count set.
+            // Started only once the field is set, since the callback disposes the timer through it
+            // on its first tick, so Completed is raised once per Count set.
             _timer = new Timer((object args) =>
                                    {
                                        _timer.Dispose();
@@ -58,7 +58,8 @@ namespace UpdateTile
                                                                                          }
                                                                                      });
  
-                                   }, null, 0, 20);
+                                   }, null, Timeout.Infinite, 20);
+            _timer.Change(0, 20);
         }
     }
 }

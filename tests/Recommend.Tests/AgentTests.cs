@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.IsolatedStorage;
+using System.Net;
 using System.Windows.Media.Imaging;
 using UpdateTile;
 using Xunit;
@@ -49,6 +50,33 @@ namespace Recommend.Tests
             proxy.BeginGetUpdate(true);
             Pump(app, () => completed);
             Assert.Equal(drawn, DrawnImageWidth() == 173);
+        }
+
+        [Fact]
+        public void AgentCompletesWhenTheServerCannotBeReached()
+        {
+            var app = PhoneApp.Start();
+            app.Run("wait 3", "select PanoramaPage 5", "tap UpdteButton");
+            var online = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            try
+            {
+                Assert.Contains("[agent] completed", app.Run("agent"));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = online;
+            }
+        }
+
+        [Fact]
+        public void EveryDrawnTileBackRaisesCompleted()
+        {
+            var app = PhoneApp.Start();
+            int completed = 0;
+            // Many draws, since a timer firing before its field is set shows only now and then.
+            for (int i = 0; i < 3000; i++) new TileBackUI { Count = i }.Completed += () => completed++;
+            Pump(app, () => completed == 3000);
         }
 
         static void Pump(PhoneApp app, Func<bool> done)
