@@ -78,9 +78,3 @@ namespace Coding4Fun.Phone.Controls
         }
     }
 }
-
-namespace Coding4Fun.Phone.Controls.Data
-{
-    /// <summary>Only its namespace is used by the app.</summary>
-    public static class PhoneHelperPlaceholder { }
-}

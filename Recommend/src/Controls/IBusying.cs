@@ -1,6 +1,4 @@
 namespace Recommend.Controls {
-    public enum CloseState { OK, None, Cancel }
-
     /// <summary>
     /// Implemented by controls that expose a busy flag which can be read and set.
     /// </summary>

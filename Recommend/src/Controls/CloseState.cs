@@ -1,0 +1,3 @@
+namespace Recommend.Controls {
+    public enum CloseState { OK, None, Cancel }
+}
