@@ -81,10 +81,9 @@ namespace UpdateTile
                     {
                         // The first run only records a baseline, so it always reports "0".
                         numSettings.Add("num", Num);
-                        string num = "0";
                         if (UpdateCompeled != null)
                         {
-                            UpdateCompeled(num.ToString());
+                            UpdateCompeled("0");
                         }
 
                     }

@@ -44,9 +44,9 @@ namespace Recommend.Core
                          AppID = item.Element(nsAtom + "id").Value.Substring(9),
                          Version = item.Element(nsZuneRoot + "version").Value,
                          Score = Convert.ToDouble(item.Element(nsZuneRoot + "averageUserRating").Value, CultureInfo.InvariantCulture) / 10,
-                         Free = ((item.Element(nsZuneRoot + "offers")).Elements().Count()) >= 2 ? (Convert.ToDouble((((item.Element(nsZuneRoot + "offers"))).Elements().ElementAt<XElement>(0)).Element(nsZuneRoot + "price").Value, CultureInfo.InvariantCulture)) : (Convert.ToDouble((((item.Element(nsZuneRoot + "offers"))).Element(nsZuneRoot + "offer")).Element(nsZuneRoot + "price").Value, CultureInfo.InvariantCulture)),
+                         Free = item.Element(nsZuneRoot + "offers").Elements().Count() >= 2 ? Convert.ToDouble(item.Element(nsZuneRoot + "offers").Elements().ElementAt(0).Element(nsZuneRoot + "price").Value, CultureInfo.InvariantCulture) : Convert.ToDouble(item.Element(nsZuneRoot + "offers").Element(nsZuneRoot + "offer").Element(nsZuneRoot + "price").Value, CultureInfo.InvariantCulture),
                          Praise = -1,
-                         Uri = ImageUrHelper.GetImageUri((item.Element(nsZuneRoot + "image")).Element(nsZuneRoot + "id").Value.Substring(9)),
+                         Uri = ImageUrHelper.GetImageUri(item.Element(nsZuneRoot + "image").Element(nsZuneRoot + "id").Value.Substring(9)),
                          TitleColor = "white",
                      };
 
@@ -57,7 +57,7 @@ namespace Recommend.Core
                    
                    // The second link's href is a relative path, joined to the catalog host. Only
                    // its first query pair is kept, without the "?", so "?a=1&b=2" gives "a=1".
-                   Uri temp=new System.Uri("http://catalog.zune.net"+firstElement.Elements(nsAtom+"link").ElementAt<XElement>(1).Attribute("href").Value);
+                   Uri temp=new System.Uri("http://catalog.zune.net"+firstElement.Elements(nsAtom+"link").ElementAt(1).Attribute("href").Value);
                    string args = temp.Query.Split(new char[]{'&'})[0].Substring(1);
 
                    context.Result = new AppItemInfoList(items) { Args = args };

@@ -13,14 +13,12 @@ namespace Recommend.Core
         /// </summary>
         public static string GetImageUri(string id)
         {
-            string s = String.Format("http://catalog.zune.net/v3.2/zh-HK/image/{0}?width=160&height=160", id);
-            return s;
+            return String.Format("http://catalog.zune.net/v3.2/zh-HK/image/{0}?width=160&height=160", id);
         }
 
         public static string GetScreensImageUri(string id)
         {
-            string s = String.Format("http://catalog.zune.net/v3.2/zh-HK/image/{0}?width=480&height=480&resize=true&contenttype=image/jpeg", id);
-            return s;
+            return String.Format("http://catalog.zune.net/v3.2/zh-HK/image/{0}?width=480&height=480&resize=true&contenttype=image/jpeg", id);
         }
     }
 }

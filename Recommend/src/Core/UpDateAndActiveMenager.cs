@@ -148,14 +148,14 @@ namespace Recommend.Core
 
                 byte[] uniqueId = (byte[])deviceUniqueID;
                 result = Convert.ToBase64String(uniqueId);
-                Debug.WriteLine(result.ToString());
+                Debug.WriteLine(result);
 
             }
             else
             {
                 result = "2222222222222";
             }
-            manager.GetUpDateAndActive(dg, configurationManager.AppSettings["Version"], result.ToString(), configurationManager.AppSettings["Channel"]);
+            manager.GetUpDateAndActive(dg, configurationManager.AppSettings["Version"], result, configurationManager.AppSettings["Channel"]);
         }
     }
 

@@ -97,7 +97,7 @@ namespace Recommend.Pages
                     from title in feed.Elements(atom + "entry")
                     select title.Element(atom + "title").Value;
 
-                xmlResult = entries.ToList<string>();
+                xmlResult = entries.ToList();
 
                 seachText.ItemsSource = null;
                 seachText.ItemsSource = xmlResult;
@@ -112,7 +112,7 @@ namespace Recommend.Pages
             // repeating the text after a failed search sends nothing.
             if (_lastKey != key)
             {
-                AppInfoManager manager = manager = new AppInfoManager();
+                AppInfoManager manager = new AppInfoManager();
                 isBusy.Visibility = Visibility.Visible;
                 _lastKey = key;
                 manager.SeachAppInfo((args) =>

@@ -32,7 +32,7 @@ namespace Recommend.Core.Parsers
                                 Uri = item.Element("imgurl").Value,
                                 AppID = item.Element("softid").Value,
                                 TitleColor=item.Element("softdp").Value
-                            }; ;
+                            };
                 context.Result = items.First();
             }
             catch (Exception ex)
