@@ -70,13 +70,13 @@ namespace UpdateTile
             {
                 XElement xmlRoot = XElement.Load(streamResponse);
            
-                  int LastestNum= int.Parse(xmlRoot.Element("appUpdateCount").Value);
+                  int LatestNum= int.Parse(xmlRoot.Element("appUpdateCount").Value);
                
                   // Requires "num" to have been stored already, since the settings indexer throws
                   // for a missing key.
                   int num = int.Parse(numSettings["num"].ToString());
                  
-                     int updateNum = LastestNum - num;//计算目前新增app数
+                     int updateNum = LatestNum - num;//计算目前新增app数
                   
                
                     // Only 1 to 98 new apps are drawn; zero, negative or larger counts skip the

@@ -22,7 +22,7 @@ namespace UpdateTile
         /// Receives the new-app count as a string; it is invoked on the thread that runs the
         /// response callback, not marshalled to the UI thread here.
         /// </summary>
-        public Action<string> UpdateCompeled;//最新app数
+        public Action<string> UpdateCompleted;//最新app数
        
         IsolatedStorageSettings numSettings;
       
@@ -36,7 +36,7 @@ namespace UpdateTile
         
         public void GetNum()
         {
-            // Without a network nothing is requested, so UpdateCompeled is never invoked for that
+            // Without a network nothing is requested, so UpdateCompleted is never invoked for that
             // call.
             if (DeviceNetworkInformation.IsNetworkAvailable)//判断当前是否存在网络      
             {
@@ -52,7 +52,7 @@ namespace UpdateTile
         public void ResponseCallback(IAsyncResult asyncResult)
         {
             // Any failure (network, missing element, unparsable number) is swallowed, leaving the
-            // stored count unchanged and UpdateCompeled uninvoked.
+            // stored count unchanged and UpdateCompleted uninvoked.
             try
             {
                 RequestState requestState = (RequestState)asyncResult.AsyncState;
@@ -72,18 +72,18 @@ namespace UpdateTile
                         int num = Num - int.Parse(numSettings["num"].ToString());
                         numSettings["num"] = Num;
                        
-                        if (UpdateCompeled != null)
+                        if (UpdateCompleted != null)
                         {
-                            UpdateCompeled(num.ToString());
+                            UpdateCompleted(num.ToString());
                         }
                     }
                     else
                     {
                         // The first run only records a baseline, so it always reports "0".
                         numSettings.Add("num", Num);
-                        if (UpdateCompeled != null)
+                        if (UpdateCompleted != null)
                         {
-                            UpdateCompeled("0");
+                            UpdateCompleted("0");
                         }
 
                     }

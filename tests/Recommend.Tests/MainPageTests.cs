@@ -74,7 +74,7 @@ namespace Recommend.Tests
         static string GetNum()
         {
             string got = null;
-            new OnlyGetNum { UpdateCompeled = x => got = x }.GetNum();
+            new OnlyGetNum { UpdateCompleted = x => got = x }.GetNum();
             for (int i = 0; i < 500 && got == null; i++) Thread.Sleep(10);
             return got;
         }

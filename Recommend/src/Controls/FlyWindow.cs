@@ -32,7 +32,7 @@ namespace Recommend.Controls
         /// <summary>
         /// 弹出窗口的位置，如果不指定。会显示在中间。
         /// </summary>
-        public Nullable<Point> Postion { get; set; }
+        public Nullable<Point> Position { get; set; }
 
         /// <summary>
         /// 是否弹出
@@ -80,12 +80,12 @@ namespace Recommend.Controls
             // shuts the popup.
             if (GetTemplateChild("ContentRoot") != null && GetTemplateChild("_Chrome") != null)
             {
-                var border = GetTemplateChild("ContentRoot") as Grid;
+                var contentRoot = GetTemplateChild("ContentRoot") as Grid;
                 _chrome = GetTemplateChild("_Chrome") as UIElement;
                 // Relies on the template: it uses the first visual state group of ContentRoot, and
                 // that group's second state must be the closing one.
-                var sboard = (VisualStateManager.GetVisualStateGroups(border)[0] as VisualStateGroup).States[1] as VisualState;
-                sboard.Storyboard.Completed += (s, e) =>
+                var closedState = (VisualStateManager.GetVisualStateGroups(contentRoot)[0] as VisualStateGroup).States[1] as VisualState;
+                closedState.Storyboard.Completed += (s, e) =>
                         {
                             _host.IsOpen = false;
                             _host.Child = null;
@@ -127,7 +127,7 @@ namespace Recommend.Controls
 
                 _host.Child = this;
                 _host.IsOpen = true;
-                if (!this.Postion.HasValue)
+                if (!this.Position.HasValue)
                 {
                     // Centred horizontally and placed a third of the way down. A root 800 high
                     // gives a VerticalOffset of about 266.7.
@@ -136,8 +136,8 @@ namespace Recommend.Controls
                 }
                 else
                 {
-                    _host.HorizontalOffset = Postion.Value.X;
-                    _host.VerticalOffset = Postion.Value.Y;
+                    _host.HorizontalOffset = Position.Value.X;
+                    _host.VerticalOffset = Position.Value.Y;
                 }
 
                 VisualStateManager.GoToState(this, "Open", true);

@@ -30,8 +30,8 @@ namespace Recommend.Core
         {
             RequestInfo info = new RequestInfo();
             info.DataType = DataType.ShowCase;
-            int a = new Random().Next(0, 99);
-            info.RequestParams = new string[] { a.ToString() };
+            int rand = new Random().Next(0, 99);
+            info.RequestParams = new string[] { rand.ToString() };
             GetDataContext(info, callBack);
         }
 
@@ -104,8 +104,8 @@ namespace Recommend.Core
             info.DataType = DataType.Apps;
             // rand is 0 to 98 and changes the URL between calls, so the phone's HTTP cache is less
             // likely to return an earlier list.
-            int a = new Random().Next(0, 99);
-            info.RequestParams = new string[] { act, cid, start.ToString(), end.ToString(), a.ToString() };
+            int rand = new Random().Next(0, 99);
+            info.RequestParams = new string[] { act, cid, start.ToString(), end.ToString(), rand.ToString() };
             GetDataContext(info, callBack);
         }
 
@@ -117,8 +117,8 @@ namespace Recommend.Core
         {
             RequestInfo info = new RequestInfo();
             info.DataType = DataType.Top20Info;
-            int a = new Random().Next(0, 99);
-            info.RequestParams = new string[] { a.ToString() };
+            int rand = new Random().Next(0, 99);
+            info.RequestParams = new string[] { rand.ToString() };
             GetDataContext(info, callBack);
         }
 

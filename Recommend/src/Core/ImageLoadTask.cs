@@ -12,7 +12,7 @@ namespace Recommend.Core {
     /// flight. The rest wait in the queue.
     /// </summary>
     public static class ImageLoadHelper {
-    private static System.Threading.Thread _imageLoadThred;
+    private static System.Threading.Thread _imageLoadThread;
     private static System.Threading.AutoResetEvent ARE;
     public static int LoadCount { get; set; }
     private static Queue<ImageLoadTask> _Tasks;
@@ -36,14 +36,14 @@ namespace Recommend.Core {
     }
    
     public static void Start() {
-        if (_imageLoadThred == null) {
-            _imageLoadThred = new System.Threading.Thread(LoadImage);
+        if (_imageLoadThread == null) {
+            _imageLoadThread = new System.Threading.Thread(LoadImage);
         }
-        _imageLoadThred.Start();
+        _imageLoadThread.Start();
     }
     public static void Stop() {
-        if (_imageLoadThred.IsAlive) {
-            _imageLoadThred.Abort();
+        if (_imageLoadThread.IsAlive) {
+            _imageLoadThread.Abort();
         }
     }
     private static void LoadImage() {

@@ -8,8 +8,8 @@ namespace Recommend.Core
     public class RequestErrorEventArgs : EventArgs
     {
         Exception _error;
-        string _dataype;
-        string _messahe;
+        string _dataType;
+        string _message;
 
         public Exception Error
         {
@@ -23,7 +23,7 @@ namespace Recommend.Core
         {
             get
             {
-                return _dataype;
+                return _dataType;
             }
         }
 
@@ -31,7 +31,7 @@ namespace Recommend.Core
         {
             get
             {
-                return _messahe;
+                return _message;
             }
         }
         /// <summary>
@@ -41,13 +41,13 @@ namespace Recommend.Core
         public RequestErrorEventArgs(string dataType, Exception error)
         {
             _error = error;
-            _dataype = dataType;
+            _dataType = dataType;
         }
 
         public RequestErrorEventArgs(string dataType, Exception error, string message)
             : this(dataType, error)
         {
-            _messahe = message;
+            _message = message;
         }
     }
 }

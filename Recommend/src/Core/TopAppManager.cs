@@ -90,7 +90,7 @@ namespace Recommend.Core
         /// </summary>
         /// <param name="activeID"></param>
         /// <returns></returns>
-        public static bool CanAcitve(string activeID)
+        public static bool CanActive(string activeID)
         {
             // Returns false only the first time an ID is seen, recording and saving it; every
             // later call returns true.

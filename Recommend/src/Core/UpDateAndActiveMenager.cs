@@ -66,9 +66,9 @@ namespace Recommend.Core
             actimer.Tick += (s, e) =>
             {
                
-                    // A true result from CanAcitve for this ID suppresses the promotion even when
+                    // A true result from CanActive for this ID suppresses the promotion even when
                     // the server flagged one.
-                    if (TopAppManager.CanAcitve(info.ActiveInfo.ID.ToString()))
+                    if (TopAppManager.CanActive(info.ActiveInfo.ID.ToString()))
                     {
                         info.HasActive = false;
                     }
@@ -104,29 +104,29 @@ namespace Recommend.Core
  public void  ShowRating()
  {
 
-         DispatcherTimer ratiemr = new DispatcherTimer();
+         DispatcherTimer ratingTimer = new DispatcherTimer();
          if (settings.Contains("RatingApp"))
          {
              if (settings["RatingApp"].ToString() != "rated")
              {
-                 ratiemr.Interval = TimeSpan.FromSeconds(40);
-                 ratiemr.Tick += (ee, ss) =>
+                 ratingTimer.Interval = TimeSpan.FromSeconds(40);
+                 ratingTimer.Tick += (ee, ss) =>
                  {
-                     PupupRating.ShowRaingWin();
-                     ratiemr.Stop();
+                     PupupRating.ShowRatingWin();
+                     ratingTimer.Stop();
                  };
-                 ratiemr.Start();
+                 ratingTimer.Start();
              }
          }
          else
          {
-             ratiemr.Interval = TimeSpan.FromSeconds(50);
-             ratiemr.Tick += (ee, ss) =>
+             ratingTimer.Interval = TimeSpan.FromSeconds(50);
+             ratingTimer.Tick += (ee, ss) =>
              {
-                 PupupRating.ShowRaingWin();
-                 ratiemr.Stop();
+                 PupupRating.ShowRatingWin();
+                 ratingTimer.Stop();
              };
-             ratiemr.Start();
+             ratingTimer.Start();
          }
  }
 

@@ -25,8 +25,8 @@ namespace Recommend.Items
             GetCurrentMemery();
             // This name must match the one used in UpdateClick and AppMainPage.GetNums. The button
             // label shows whether the agent is currently registered.
-            string taskNmae = "autoUpate";
-            periodicTask = ScheduledActionService.Find(taskNmae) as PeriodicTask;
+            string taskName = "autoUpate";
+            periodicTask = ScheduledActionService.Find(taskName) as PeriodicTask;
             if (periodicTask != null)
             {
                 this.UpdteButton.Content = "关闭软件更新数提示";
@@ -122,9 +122,9 @@ namespace Recommend.Items
         {
             // DeviceTotalMemory is in bytes, so the threshold of 200000000 is about 190.7 MiB.
             // Only devices above it show the background grid.
-            var memry = DeviceStatus.DeviceTotalMemory;
-            Debug.WriteLine(memry);
-            if (memry > 200000000)
+            var memory = DeviceStatus.DeviceTotalMemory;
+            Debug.WriteLine(memory);
+            if (memory > 200000000)
             {
                 this.BackgroundGrid.Visibility = Visibility.Visible;
 

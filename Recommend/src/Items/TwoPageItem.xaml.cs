@@ -21,12 +21,12 @@ namespace Recommend.Items
             // ignores that call. Clearing also lets the same entry be tapped again.
             if ((sender as ListBox).SelectedIndex != -1)
             {
-                PageItemInfo getNavigateUri = (sender as ListBox).SelectedItem as PageItemInfo;
+                PageItemInfo pageItem = (sender as ListBox).SelectedItem as PageItemInfo;
                 // Entries whose key isn't an app resource don't navigate but are still deselected.
-                if (App.Current.Resources.Contains(getNavigateUri.NavigateUriName))
+                if (App.Current.Resources.Contains(pageItem.NavigateUriName))
                 {
                     NavigationMessage message = new NavigationMessage();
-                    message.TargetUri = new Uri(App.Current.Resources[getNavigateUri.NavigateUriName].ToString(), UriKind.Relative);
+                    message.TargetUri = new Uri(App.Current.Resources[pageItem.NavigateUriName].ToString(), UriKind.Relative);
                     CustomNavigateService.Current.Navigate(message);
                 }
                 (sender as ListBox).SelectedIndex = -1;

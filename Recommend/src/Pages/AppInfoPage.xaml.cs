@@ -65,8 +65,8 @@ namespace Recommend.Pages
         /// </summary>
         void AddCollect_Click(object sender, EventArgs e)
         {
-            var into = CollectManager.Current.AddItem(this.DataContext as AppItemInfo);
-            if (into)
+            var isAdded = CollectManager.Current.AddItem(this.DataContext as AppItemInfo);
+            if (isAdded)
             {
                 InformBar.ShowText(App.Current.Resources["Collect_OK_String"].ToString(), TimeSpan.FromSeconds(3.0), EffectType.Base);
             }

@@ -172,7 +172,7 @@ namespace Recommend.Pages
         {
             OnlyGetNum update = new OnlyGetNum();
             update.GetNum();
-            update.UpdateCompeled = (x =>
+            update.UpdateCompleted = (x =>
             {
                 Dispatcher.BeginInvoke(() =>
                 {

@@ -78,9 +78,9 @@ namespace Recommend.Pages
             // WebClient. The text is URL-escaped, and null is sent as empty.
             box.IsDropDownOpen = true;
             //查询
-            string test = "http://catalog.zune.net/v3.2/en-US/?prefix=" + Uri.EscapeDataString(box.Text ?? string.Empty) + "&includeApplications=true&includeAlbums=false&includeArtists=false&includeTracks=false&includePodcasts=false";
+            string uri = "http://catalog.zune.net/v3.2/en-US/?prefix=" + Uri.EscapeDataString(box.Text ?? string.Empty) + "&includeApplications=true&includeAlbums=false&includeArtists=false&includeTracks=false&includePodcasts=false";
             WebClient webClient = new WebClient();
-            webClient.DownloadStringAsync(new Uri(test));
+            webClient.DownloadStringAsync(new Uri(uri));
             webClient.DownloadStringCompleted += webClient_DownloadStringCompleted;
 
         }

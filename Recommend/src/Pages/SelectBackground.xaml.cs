@@ -154,7 +154,7 @@ namespace Recommend.Pages
         /// With isbutton false a menu item is added and the icon uri is ignored; nothing is added
         /// when there is no ApplicationBar.
         /// </summary>
-        private void AddBarItem(bool isbutton, string text, string uri, EventHandler hander)
+        private void AddBarItem(bool isbutton, string text, string uri, EventHandler handler)
         {
             if (ApplicationBar != null)
             {
@@ -163,7 +163,7 @@ namespace Recommend.Pages
                     ApplicationBarIconButton button = new ApplicationBarIconButton();
                     button.Text = text;
                     button.IconUri = new Uri(uri, UriKind.RelativeOrAbsolute);
-                    button.Click += hander;
+                    button.Click += handler;
                     ApplicationBar.Buttons.Add(button);
                 }
                 else
@@ -171,7 +171,7 @@ namespace Recommend.Pages
 
                     ApplicationBarMenuItem menu = new ApplicationBarMenuItem();
                     menu.Text = text;
-                    menu.Click += hander;
+                    menu.Click += handler;
                     ApplicationBar.MenuItems.Add(menu);
                 }
 

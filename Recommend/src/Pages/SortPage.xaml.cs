@@ -89,7 +89,7 @@ namespace Recommend.Pages
                 return;
             }
             _win = new AppSortWindow(_infos);
-            _win.Postion = new Point(0, 0);
+            _win.Position = new Point(0, 0);
             _win.Style = Application.Current.Resources["ListWindowStyle"] as Style;
             _win.Height = Application.Current.Host.Content.ActualHeight;
             _win.Width = Application.Current.Host.Content.ActualWidth;

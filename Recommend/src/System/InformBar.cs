@@ -241,13 +241,13 @@ namespace System
                 timer.Start();
             }
             else {
-                EventHandler hander = null;
+                EventHandler handler = null;
                 // Each waiting handler removes itself so it runs only once. The Closed handler
                 // added in Init runs first and clears _isOpen, so the first waiting request opens.
                 // Later ones find the bar open again and re-queue, which shows them one by one in
                 // order.
-                hander = delegate(object s, EventArgs e) { Show(span, type, param); _informbar.Closed -= hander; };
-                _informbar.Closed += hander;
+                handler = delegate(object s, EventArgs e) { Show(span, type, param); _informbar.Closed -= handler; };
+                _informbar.Closed += handler;
 
                 if (IsCover)
                 {

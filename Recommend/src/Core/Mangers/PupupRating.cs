@@ -10,16 +10,16 @@ namespace Recommend.Core.Mangers
     /// </summary>
     public class PupupRating
     {
-        public static void ShowRaingWin()
+        public static void ShowRatingWin()
         {
             var ratingWin = new MessagePrompt();
-            // Removes the default buttons, leaving closing to the body through ColsedPopUp.
+            // Removes the default buttons, leaving closing to the body through ClosePopUp.
             ratingWin.ActionPopUpButtons.Clear();
-            RatingItem a = new RatingItem();
+            RatingItem ratingItem = new RatingItem();
             // The callback captures this prompt, so each body hides the prompt that shows it.
-            a.ColsedPopUp = () => { ratingWin.Hide(); };
+            ratingItem.ClosePopUp = () => { ratingWin.Hide(); };
             ratingWin.Margin = new Thickness(0, 200, 0, 0);
-            ratingWin.Body = a;
+            ratingWin.Body = ratingItem;
             ratingWin.BorderThickness = new Thickness(0);
             ratingWin.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
             ratingWin.VerticalContentAlignment = VerticalAlignment.Stretch;
@@ -30,19 +30,19 @@ namespace Recommend.Core.Mangers
         }
         public static void ShowIntro()
         {
-            var ratingWin = new MessagePrompt();
-            ratingWin.ActionPopUpButtons.Clear();
-            IntroduceItem a = new IntroduceItem();
-            a.ColsedPopUp = () => { ratingWin.Hide(); };
-            ratingWin.Margin = new Thickness(0, 200, 0, 0);
-            ratingWin.Body = a;
-            ratingWin.BorderThickness = new Thickness(0);
-            ratingWin.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
-            ratingWin.VerticalContentAlignment = VerticalAlignment.Stretch;
-            ratingWin.VerticalAlignment = VerticalAlignment.Stretch;
-            ratingWin.Height = 800;
-            ratingWin.Width = 480;
-            ratingWin.Show();
+            var introWin = new MessagePrompt();
+            introWin.ActionPopUpButtons.Clear();
+            IntroduceItem introduceItem = new IntroduceItem();
+            introduceItem.ClosePopUp = () => { introWin.Hide(); };
+            introWin.Margin = new Thickness(0, 200, 0, 0);
+            introWin.Body = introduceItem;
+            introWin.BorderThickness = new Thickness(0);
+            introWin.HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center;
+            introWin.VerticalContentAlignment = VerticalAlignment.Stretch;
+            introWin.VerticalAlignment = VerticalAlignment.Stretch;
+            introWin.Height = 800;
+            introWin.Width = 480;
+            introWin.Show();
         }
     }
 }

@@ -12,26 +12,26 @@ namespace Recommend.Core.Mangers
         /// Static, so creating another ShakeManager stops and replaces the sensor, and Stop on any
         /// instance stops the latest one.
         /// </summary>
-        static Accelerometer accelemerter;
+        static Accelerometer accelerometer;
         int Xtimes;
         int Ztimes;
 
         public ShakeManager()
         {
-            if (accelemerter != null)
+            if (accelerometer != null)
             {
-                accelemerter.Stop();
+                accelerometer.Stop();
             }
-            accelemerter = new Accelerometer();
-            accelemerter.TimeBetweenUpdates = TimeSpan.FromSeconds(0.5);
+            accelerometer = new Accelerometer();
+            accelerometer.TimeBetweenUpdates = TimeSpan.FromSeconds(0.5);
             DetectShake();
         }
 
         public void DetectShake()
         {
-            X = accelemerter.CurrentValue.Acceleration.X;
-            Z = accelemerter.CurrentValue.Acceleration.Z;
-            accelemerter.CurrentValueChanged += (s, e) =>
+            X = accelerometer.CurrentValue.Acceleration.X;
+            Z = accelerometer.CurrentValue.Acceleration.Z;
+            accelerometer.CurrentValueChanged += (s, e) =>
             {
                 // A rise of more than 0.5 in X, or else in Z, between readings counts; every
                 // second such rise resets the count. Falls are ignored.
@@ -53,15 +53,15 @@ namespace Recommend.Core.Mangers
                         Debug.WriteLine("Z update");
                     }
                 }
-                X = accelemerter.CurrentValue.Acceleration.X;
-                Z = accelemerter.CurrentValue.Acceleration.Z;
+                X = accelerometer.CurrentValue.Acceleration.X;
+                Z = accelerometer.CurrentValue.Acceleration.Z;
             };
-            accelemerter.Start();
+            accelerometer.Start();
         }
 
         public void Stop()
         {
-            accelemerter.Stop();
+            accelerometer.Stop();
         }
     }
 }

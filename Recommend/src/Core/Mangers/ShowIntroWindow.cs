@@ -12,27 +12,27 @@ namespace Recommend.Core.Mangers {
        /// and the intro is scheduled.
        /// </summary>
        public static void Show(PhoneApplicationPage page) {         
-            DispatcherTimer tiemer=new DispatcherTimer();
+            DispatcherTimer timer=new DispatcherTimer();
             if (settings.Contains("Introed")) {
                 if (settings["Introed"].ToString() != "true") {
-                    tiemer.Interval = TimeSpan.FromSeconds(2.5);
-                    tiemer.Tick += (s, e) => {
+                    timer.Interval = TimeSpan.FromSeconds(2.5);
+                    timer.Tick += (s, e) => {
                         PupupRating.ShowIntro();
                         // Stopping inside Tick makes the timer fire exactly once.
-                        tiemer.Stop();
+                        timer.Stop();
                     };
-                    tiemer.Start();
+                    timer.Start();
                 }
             } else {
                 // Writing the key before the timer fires means a second call no longer takes this
                 // branch.
                 settings.Add("Introed","true");               
-                tiemer.Interval = TimeSpan.FromSeconds(2.5);
-                tiemer.Tick += (s, e) => {
+                timer.Interval = TimeSpan.FromSeconds(2.5);
+                timer.Tick += (s, e) => {
                     PupupRating.ShowIntro();
-                    tiemer.Stop();
+                    timer.Stop();
                 };
-                tiemer.Start();
+                timer.Start();
             }
         }
     }

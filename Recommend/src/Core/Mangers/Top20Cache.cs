@@ -11,7 +11,7 @@ namespace Recommend.Core.Mangers
     public class Top20Cache<T>
     {
         public T cacheList;
-        private object objet = new object();
+        private object obj = new object();
         public static IsolatedStorageSettings _settings = IsolatedStorageSettings.ApplicationSettings;
 
         public static void SaveToIso(AppItemInfoList cacheList, AppItemInfo app)
@@ -68,7 +68,7 @@ namespace Recommend.Core.Mangers
         /// </summary>
         public Top20Cache(T applist, string cacheName)
         {
-            lock (objet)
+            lock (obj)
             {
                 cacheList = applist;
                 if (_settings.Contains(cacheName))
@@ -114,7 +114,7 @@ namespace Recommend.Core.Mangers
             return null;
         }
 
-        public static T GetCache(string cacheNmae, T cacheList)
+        public static T GetCache(string cacheName, T cacheList)
         {
             return default(T);
         }

@@ -59,9 +59,9 @@ namespace Recommend.Items.Main
                     break;
                 case "最受欢迎":
                     //最受欢迎
-                    NavigationMessage message_try = new NavigationMessage();
-                    message_try.TargetUri = new System.Uri(Application.Current.Resources["Uri_LikePage"].ToString(), System.UriKind.Relative);
-                    CustomNavigateService.Current.Navigate(message_try);
+                    NavigationMessage message_like = new NavigationMessage();
+                    message_like.TargetUri = new System.Uri(Application.Current.Resources["Uri_LikePage"].ToString(), System.UriKind.Relative);
+                    CustomNavigateService.Current.Navigate(message_like);
                     break;
             }
         }

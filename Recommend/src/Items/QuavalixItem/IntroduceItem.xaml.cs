@@ -6,7 +6,7 @@ namespace Recommend.Items.QuavalixItem
 {
     public partial class IntroduceItem : UserControl
     {
-        public Action ColsedPopUp { get; set; }
+        public Action ClosePopUp { get; set; }
 
         public IntroduceItem()
         {
@@ -21,9 +21,9 @@ namespace Recommend.Items.QuavalixItem
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            if (ColsedPopUp != null)
+            if (ClosePopUp != null)
             {
-                ColsedPopUp();
+                ClosePopUp();
             }
         }
     }

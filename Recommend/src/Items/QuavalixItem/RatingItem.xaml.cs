@@ -10,7 +10,7 @@ namespace Recommend.Items.QuavalixItem
     {
         private IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
 
-        public Action ColsedPopUp { get; set; }
+        public Action ClosePopUp { get; set; }
 
         public RatingItem()
         {
@@ -35,7 +35,7 @@ namespace Recommend.Items.QuavalixItem
         }
 
         /// <summary>
-        /// Checking the box also marks the app as rated, then closes the popup through ColsedPopUp
+        /// Checking the box also marks the app as rated, then closes the popup through ClosePopUp
         /// if one is set.
         /// </summary>
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
@@ -49,17 +49,17 @@ namespace Recommend.Items.QuavalixItem
                 settings.Add("RatingApp", "rated");
                 settings.Save();
             }
-            if (ColsedPopUp != null)
+            if (ClosePopUp != null)
             {
-                ColsedPopUp();
+                ClosePopUp();
             }
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            if (ColsedPopUp != null)
+            if (ClosePopUp != null)
             {
-                ColsedPopUp();
+                ClosePopUp();
             }
         }
     }
