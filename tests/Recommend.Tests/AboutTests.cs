@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J11: the about pane's background-update switch and the pinned tile.</summary>
+    /// <summary>The about pane's background-update switch and the pinned tile.</summary>
     public class AboutTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J12: the background agent draws the new-app count onto the pinned tile.</summary>
+    /// <summary>The background agent draws the new-app count onto the pinned tile.</summary>
     public class AgentTests
     {
         const string TileImage = "Shared/ShellContent/TileImage.jpg";

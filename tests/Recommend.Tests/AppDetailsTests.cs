@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J6: the details page of an app: content, screenshots and the vote.</summary>
+    /// <summary>The details page of an app: content, screenshots and the vote.</summary>
     public class AppDetailsTests
     {
         [Fact]

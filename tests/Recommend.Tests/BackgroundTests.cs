@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J10: the background picture is picked, confirmed, and kept for the next start.</summary>
+    /// <summary>The background picture is picked, confirmed, and kept for the next start.</summary>
     public class BackgroundTests
     {
         [Fact]

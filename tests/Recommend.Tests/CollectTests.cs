@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J7: favourites, kept across starts.</summary>
+    /// <summary>Favourites, kept across starts.</summary>
     public class CollectTests
     {
         [Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J4: free apps and games from the Zune catalog, chunk by chunk.</summary>
+    /// <summary>Free apps and games from the Zune catalog, chunk by chunk.</summary>
     public class FreeAppPageTests
     {
         [Fact]

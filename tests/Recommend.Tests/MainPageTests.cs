@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J1: the app starts on its main page, whose panes fill from the server and the caches.</summary>
+    /// <summary>The app starts on its main page, whose panes fill from the server and the caches.</summary>
     public class MainPageTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J9: the review list, a review page with its pictures, and the image viewer.</summary>
+    /// <summary>The review list, a review page with its pictures, and the image viewer.</summary>
     public class ReviewTests
     {
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J5: search from FreeAppPage; results come in batches of 6.</summary>
+    /// <summary>Search from FreeAppPage; results come in batches of 6.</summary>
     public class SearchTests
     {
         [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J2: the category lists load page by page and filter by genre.</summary>
+    /// <summary>The category lists load page by page and filter by genre.</summary>
     public class ShowPageTests
     {
         static int Asked(string part) => PhoneApp.Server.Requests.Count(r => r.Contains(part));

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J3: the sort page reloads its list with the category picked in its window.</summary>
+    /// <summary>The sort page reloads its list with the category picked in its window.</summary>
     public class SortPageTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Recommend.Tests
 {
-    /// <summary>J8: the topics pane and a topic's apps.</summary>
+    /// <summary>The topics pane and a topic's apps.</summary>
     public class SubjectTests
     {
         [Fact]
