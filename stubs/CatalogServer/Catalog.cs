@@ -36,13 +36,13 @@ namespace CatalogServer
         public static Catalog Load(string path)
         {
             var root = XDocument.Load(path).Root;
-            XElement update = root.Element("update"), act = root.Element("activity");
+            XElement update = root.Element("update"), activity = root.Element("activity");
             return new Catalog
             {
                 LatestVersion = A(update, "latest"), IsScore = A(update, "isscore", "0"),
                 NoticeTitle = A(update, "title"), NoticeContent = update?.Value ?? "",
-                ActivityStatus = A(act, "status", "0"), ActivityId = A(act, "id", "0"), ActivityTitle = A(act, "title"),
-                ActivityLink = A(act, "link"), ActivityContent = act?.Value ?? "",
+                ActivityStatus = A(activity, "status", "0"), ActivityId = A(activity, "id", "0"), ActivityTitle = A(activity, "title"),
+                ActivityLink = A(activity, "link"), ActivityContent = activity?.Value ?? "",
                 Apps = Children(root, "apps", "app").Select(e => new SiteApp(A(e, "id"), A(e, "name"), A(e, "version"),
                     A(e, "price", "0"), A(e, "oldprice"), double.Parse(A(e, "score", "0"), CultureInfo.InvariantCulture),
                     int.Parse(A(e, "praise", "0")), A(e, "titlecolor", "0"), A(e, "cid"), Split(A(e, "lists")),

@@ -18,7 +18,6 @@ namespace CatalogServer
         Catalog _catalog;
         (DateTime, long) _stamp;
         TcpListener _listener;
-        int _requestCount;
 
         /// <summary>Votes counted since the start, by own-site app id.</summary>
         internal readonly ConcurrentDictionary<string, int> Votes = new ConcurrentDictionary<string, int>();
@@ -28,9 +27,6 @@ namespace CatalogServer
             _dataFile = Path.GetFullPath(dataFile ?? Path.Combine(AppContext.BaseDirectory, "catalog.xml"));
 
         public int Port { get; private set; }
-
-        /// <summary>Requests answered so far.</summary>
-        public int RequestCount => Volatile.Read(ref _requestCount);
 
         /// <summary>The absolute URLs received, in order.</summary>
         public IReadOnlyList<string> Requests { get { lock (_requests) return _requests.ToArray(); } }
@@ -122,7 +118,6 @@ namespace CatalogServer
                             reply = Reply.Text(500, e.Message);
                         }
                     }
-                    Interlocked.Increment(ref _requestCount);
                     string header = $"HTTP/1.1 {reply.Status} {Reason(reply.Status)}\r\nContent-Type: {reply.ContentType}\r\n" +
                         $"Content-Length: {reply.Body.Length}\r\nConnection: close\r\n\r\n";
                     await stream.WriteAsync(Encoding.ASCII.GetBytes(header), timeout.Token);

@@ -80,8 +80,8 @@ namespace PhoneHost
             {
                 App = (Application)Activator.CreateInstance(appType);
                 Frame = App.RootVisual as PhoneApplicationFrame;
-                var first = _manifest.Descendants().First(e => e.Name.LocalName == "DefaultTask").Attribute("NavigationPage").Value;
-                Frame.Navigate(new Uri("/" + first.TrimStart('/'), UriKind.Relative));
+                var startPage = _manifest.Descendants().First(e => e.Name.LocalName == "DefaultTask").Attribute("NavigationPage").Value;
+                Frame.Navigate(new Uri("/" + startPage.TrimStart('/'), UriKind.Relative));
             });
             Settle();
         }
@@ -183,8 +183,8 @@ namespace PhoneHost
                 case "tap": WithTarget(arg, e => { if (!Input.Tap(e)) Print("host", "nothing answers a tap on " + arg); }); break;
                 case "select":
                     {
-                        var i = arg.LastIndexOf(' ');
-                        WithTarget(i > 0 ? arg.Substring(0, i) : arg, e => Input.Select(e, int.Parse(arg.Substring(i + 1))),
+                        var space = arg.LastIndexOf(' ');
+                        WithTarget(space > 0 ? arg.Substring(0, space) : arg, e => Input.Select(e, int.Parse(arg.Substring(space + 1))),
                             e => e.GetType().GetProperty("SelectedIndex") != null);
                         break;
                     }
@@ -197,7 +197,7 @@ namespace PhoneHost
                 case "key":
                     {
                         var p = arg.Split(' ');
-                        WithTarget(p[0], e => Input.Key(e, (System.Windows.Input.Key)Enum.Parse(typeof(System.Windows.Input.Key), p.Length > 1 ? p[1] : "Enter")));
+                        WithTarget(p[0], e => Input.Key(e, Enum.Parse<System.Windows.Input.Key>(p.Length > 1 ? p[1] : "Enter")));
                         break;
                     }
                 case "scroll": WithTarget(arg, e => { if (!Input.Scroll(e)) Print("host", arg + " does not scroll"); }); break;

@@ -36,15 +36,15 @@ namespace Recommend.Tests
         public void TitleColorIsTheSixteenBitColour()
         {
             PhoneApp.Start();
-            var convert = (System.Windows.Data.IValueConverter)System.Windows.Application.Current.Resources["TitleColorConverter"];
-            Assert.Equal(System.Windows.Media.Colors.Red, ((System.Windows.Media.SolidColorBrush)convert.Convert("63488", null, null, null)).Color);
+            var converter = (System.Windows.Data.IValueConverter)System.Windows.Application.Current.Resources["TitleColorConverter"];
+            Assert.Equal(System.Windows.Media.Colors.Red, ((System.Windows.Media.SolidColorBrush)converter.Convert("63488", null, null, null)).Color);
         }
 
         [Fact]
         public void Top20CacheKeepsSixAndSkipsAnUnchangedFirst()
         {
             PhoneApp.Start();
-            AppItemInfoList List(string name) => new AppItemInfoList(Enumerable.Range(1, 8).Select(i => new AppItemInfo { AppID = "" + i, Name = name + i }));
+            AppItemInfoList List(string prefix) => new AppItemInfoList(Enumerable.Range(1, 8).Select(i => new AppItemInfo { AppID = "" + i, Name = prefix + i }));
             Top20Cache<AppItemInfoList>.SaveToIso(List("a"), null);
             Assert.Equal(6, Cached().Count);
             Top20Cache<AppItemInfoList>.SaveToIso(List("b"), new AppItemInfo { AppID = "1" });
