@@ -31,9 +31,6 @@ namespace WindowsPhone
         /// <summary>The assemblies of the running app (app, its libraries, its agent); type lookups by name search these first.</summary>
         public static IList<Assembly> AppAssemblies = new List<Assembly>();
 
-        /// <summary>Makes the ImageSource a markup attribute names (set by the imaging classes).</summary>
-        public static Func<Uri, System.Windows.Media.ImageSource> CreateImage;
-
         /// <summary>Set when a background agent calls NotifyComplete.</summary>
         public static bool AgentCompleted;
 

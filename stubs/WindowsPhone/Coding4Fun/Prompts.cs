@@ -1,11 +1,9 @@
 // Plain stand-in for Coding4Fun.Phone.Controls (toast and message prompts), written for this project.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using WindowsPhone;
 
 namespace Coding4Fun.Phone.Controls
 {

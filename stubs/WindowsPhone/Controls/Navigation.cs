@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using System.Linq;
 using System.Windows.Markup;
 using System.Windows.Navigation;
 using System.Xml.Linq;

@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -178,7 +177,7 @@ namespace System.Windows.Controls
 
         protected override void OnClick()
         {
-            IsChecked = IsChecked == true ? (IsThreeState ? (bool?)null : false) : IsChecked == null ? false : true;
+            IsChecked = IsChecked == true ? (IsThreeState ? null : false) : IsChecked == null ? false : true;
             base.OnClick();
         }
     }
@@ -211,7 +210,7 @@ namespace System.Windows.Controls
 
         public double VerticalOffset => (double)GetValue(VerticalOffsetProperty);
 
-        public double ViewportHeight => double.IsNaN(Height) ? Application.Host_Height : Height;
+        public double ViewportHeight => double.IsNaN(Height) ? Application.ScreenHeight : Height;
         public double ScrollableHeight => Math.Max(0, ExtentHeight - ViewportHeight);
 
         public double ExtentHeight

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using GestureService = Microsoft.Phone.Controls.GestureService;
 
 namespace System.Windows.Input
 {

@@ -113,7 +113,7 @@ namespace System.Windows.Markup
                 if (underlying == typeof(string)) return Convert.ToString(value, CultureInfo.CurrentCulture);
                 if (value is string text) return FromString(text, type, null);
                 if (underlying.IsEnum && value is IConvertible) return Enum.ToObject(underlying, value);
-                if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(underlying) && !underlying.IsEnum) return Convert.ChangeType(value, underlying, Inv);
+                if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(underlying)) return Convert.ChangeType(value, underlying, Inv);
                 if (value is Uri uri && typeof(ImageSource).IsAssignableFrom(type)) return Image(uri);
             }
             catch (Exception) { }
@@ -122,9 +122,7 @@ namespace System.Windows.Markup
 
         internal static ImageSource Image(Uri uri)
         {
-            if (Phone.CreateImage != null) return Phone.CreateImage(uri);
-            var type = Phone.FindType("System.Windows.Media.Imaging.BitmapImage");
-            return type == null ? null : (ImageSource)Activator.CreateInstance(type, uri);
+            return new System.Windows.Media.Imaging.BitmapImage(uri);
         }
 
         static double[] Numbers(string s) => s.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, Inv)).ToArray();
@@ -157,7 +155,7 @@ namespace System.Windows.Markup
             if (type == typeof(Color)) return ParseColor(t);
             if (type.IsAssignableFrom(typeof(SolidColorBrush))) return new SolidColorBrush(ParseColor(t));
             if (type == typeof(Uri)) return new Uri(t, UriKind.RelativeOrAbsolute);
-            if (type.IsAssignableFrom(typeof(ImageSource)) || type == typeof(ImageSource)) return Image(new Uri(t, UriKind.RelativeOrAbsolute));
+            if (type.IsAssignableFrom(typeof(ImageSource))) return Image(new Uri(t, UriKind.RelativeOrAbsolute));
             if (type == typeof(GridLength))
             {
                 if (t == "Auto") return GridLength.Auto;

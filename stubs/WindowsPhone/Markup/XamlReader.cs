@@ -48,7 +48,7 @@ namespace System.Windows.Markup
         static readonly string[] Namespaces =
         {
             "System.Windows", "System.Windows.Controls", "System.Windows.Controls.Primitives", "System.Windows.Media",
-            "System.Windows.Media.Animation", "System.Windows.Media.Imaging", "System.Windows.Documents", "System.Windows.Shapes",
+            "System.Windows.Media.Animation", "System.Windows.Media.Imaging", "System.Windows.Documents",
             "System.Windows.Data", "Microsoft.Phone.Controls",
         };
         static readonly Dictionary<string, Type> Types = new Dictionary<string, Type>();
@@ -116,7 +116,6 @@ namespace System.Windows.Markup
             catch (TargetInvocationException e) { throw new XamlParseException("Creating " + type.Name + " failed: " + e.InnerException.Message, e.InnerException); }
             if (c.TemplatedParent != null)
             {
-                if (obj is FrameworkElement element) element._templatedParent = c.TemplatedParent;
                 if (obj is ItemsPresenter presenter && c.TemplatedParent is ItemsControl owner) presenter.Owner = owner;
             }
             Fill(obj, x, c);

@@ -47,7 +47,7 @@ namespace System.Windows.Media.Animation
         public double? To { get; set; }
         public double? By { get; set; }
         public IEasingFunction EasingFunction { get; set; }
-        internal override object FinalValue => To ?? From ?? (object)DependencyProperty.UnsetValue;
+        internal override object FinalValue => To ?? From ?? DependencyProperty.UnsetValue;
     }
 
     [ContentProperty("Children")]

@@ -137,13 +137,3 @@ namespace System.Windows.Media
         }
     }
 }
-
-namespace System.Windows.Media.Effects
-{
-    public abstract class Effect : DependencyObject { }
-}
-
-namespace System.Windows.Ink
-{
-    public class Stroke : DependencyObject { }
-}

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
-using System.Windows.Media;
 using Microsoft.Phone.Shell;
 
 namespace Microsoft.Phone.Controls

@@ -84,8 +84,7 @@ namespace Microsoft.Devices.Sensors
             foreach (var sensor in sensors)
                 foreach (var acceleration in new[] { Rest + Vector3.UnitX, Rest + 2 * Vector3.UnitX, Rest })
                 {
-                    var target = sensor;
-                    Action report = () => target.Report(acceleration);
+                    Action report = () => sensor.Report(acceleration);
                     Deployment.Current.Dispatcher.BeginInvoke(report);
                 }
         }

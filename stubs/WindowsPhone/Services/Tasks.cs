@@ -74,8 +74,7 @@ namespace Microsoft.Phone.Tasks
             {
                 var result = bytes == null ? new PhotoResult(TaskResult.Cancel)
                     : new PhotoResult(TaskResult.OK) { ChosenPhoto = new MemoryStream(bytes, false), OriginalFileName = Path.GetFullPath(path) };
-                var chooser = task;
-                Action complete = () => chooser.Completed?.Invoke(chooser, result);
+                Action complete = () => task.Completed?.Invoke(task, result);
                 Deployment.Current.Dispatcher.BeginInvoke(complete);
             }
             return true;

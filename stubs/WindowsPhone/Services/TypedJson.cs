@@ -27,7 +27,6 @@ namespace WindowsPhone
         [ModuleInitializer]
         internal static void Init()
         {
-            Phone.CreateImage = uri => new System.Windows.Media.Imaging.BitmapImage(uri);
             Phone.OnReset(() => _options = NewOptions());
             Phone.OnReset(System.IO.IsolatedStorage.IsolatedStorageSettings.Reset);
             Phone.OnReset(Microsoft.Devices.Sensors.Accelerometer.StopAll);

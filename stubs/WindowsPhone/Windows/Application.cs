@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Resources;
 using System.Xml.Linq;
@@ -14,7 +13,7 @@ namespace System.Windows
 {
     public class Application
     {
-        internal const double Host_Width = 480, Host_Height = 800;
+        internal const double ScreenWidth = 480, ScreenHeight = 800;
         static Application _current;
         ResourceDictionary _resources = new ResourceDictionary();
         UIElement _rootVisual;
@@ -100,8 +99,8 @@ namespace System.Windows
 
     public sealed class Content
     {
-        public double ActualWidth => Application.Host_Width;
-        public double ActualHeight => Application.Host_Height;
+        public double ActualWidth => Application.ScreenWidth;
+        public double ActualHeight => Application.ScreenHeight;
     }
 
     /// <summary>Keyed resources; the application's also answer with the phone's theme resources.</summary>

@@ -1,7 +1,6 @@
 // Plain stand-in for the phone's Silverlight runtime (value types, enums, event arguments), written for this project.
 using System.Globalization;
 using System.Linq;
-using System.Windows.Threading;
 
 namespace System.Windows
 {
@@ -24,15 +23,6 @@ namespace System.Windows
     public struct Size
     {
         public Size(double width, double height) { Width = width; Height = height; }
-        public double Width { get; set; }
-        public double Height { get; set; }
-    }
-
-    public struct Rect
-    {
-        public Rect(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
-        public double X { get; set; }
-        public double Y { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
     }

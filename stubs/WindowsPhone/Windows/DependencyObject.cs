@@ -131,7 +131,6 @@ namespace System.Windows
             entry.Layers[layer] = value;
             object now = GetValue(dp);
             if (Equals(old, now)) return;
-            OnValueChanged(dp, old, now);
             dp.Metadata?.PropertyChangedCallback?.Invoke(this, new DependencyPropertyChangedEventArgs(dp, old, now));
             ValueChanged?.Invoke(this, dp);
             if (layer == LocalLayer && entry.Binding != null && !entry.Binding.Updating) entry.Binding.WriteBack(now);
@@ -143,9 +142,6 @@ namespace System.Windows
             foreach (var pair in new List<KeyValuePair<DependencyProperty, Entry>>(_values))
                 if (pair.Value.Layers[layer] != DependencyProperty.UnsetValue) SetLayer(pair.Key, layer, DependencyProperty.UnsetValue);
         }
-
-        /// <summary>Class reactions to a changed value, before the metadata callback.</summary>
-        internal virtual void OnValueChanged(DependencyProperty dp, object oldValue, object newValue) { }
 
         internal BindingExpression BindingOf(DependencyProperty dp)
         {

@@ -91,7 +91,6 @@ namespace System.Windows
     {
         ResourceDictionary _resources;
         internal NameScope _ownScope;
-        internal DependencyObject _templatedParent;
 
         public static readonly DependencyProperty WidthProperty = DependencyProperty.Reg<FrameworkElement>("Width", typeof(double), double.NaN, SizeChangedCallback);
         public static readonly DependencyProperty HeightProperty = DependencyProperty.Reg<FrameworkElement>("Height", typeof(double), double.NaN, SizeChangedCallback);
@@ -123,8 +122,8 @@ namespace System.Windows
         }
 
         /// <summary>No layout: the set size, else 0 (the root visual fills the 480x800 screen).</summary>
-        public double ActualWidth => Actual(Width, Application.Host_Width);
-        public double ActualHeight => Actual(Height, Application.Host_Height);
+        public double ActualWidth => Actual(Width, Application.ScreenWidth);
+        public double ActualHeight => Actual(Height, Application.ScreenHeight);
 
         double Actual(double set, double screen)
         {
